@@ -152,8 +152,8 @@ namespace SYMETIA
             if (boom) AudioSource.PlayClipAtPoint(boom, transform.position, 0.9f);
             // Health drops with 30% chance; otherwise a second roll splits the rest evenly, so
             // Semki and energy ammo are 35% each.
-            var dropKind = UnityEngine.Random.value < 0.3f ? Cp67Pickup.Kind.Health
-                : UnityEngine.Random.value < 0.5f ? Cp67Pickup.Kind.Semki : Cp67Pickup.Kind.AmmoEnergy;
+            var dropKind = UnityEngine.Random.value < 0.3f ? Cp67Pickup.Kind.Medkit
+                : UnityEngine.Random.value < 0.5f ? Cp67Pickup.Kind.Semki : Cp67Pickup.Kind.EnergyAmmo;
             Cp67Pickup.Spawn(dropKind, transform.position + Vector3.up * 0.5f, "", "");
             if (Cp67SideMissions.Instance != null) Cp67SideMissions.Instance.OnEnemyKilled(this);
             // The short delay lets the drop and the side-mission callback finish before the object

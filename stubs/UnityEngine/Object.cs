@@ -1,0 +1,461 @@
+// Stand-in for the engine's object model (UnityEngine): Object, GameObject, Component,
+// Behaviour, MonoBehaviour, Transform and RectTransform, with the engine's lifecycle driven by
+// Host. Written for this project's scripts; not the engine's code.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int _nextId = 1;
+        readonly int _id = _nextId++;
+        string _name = "";
+        internal bool destroyed;
+
+        public string name { get => _name; set => _name = value ?? ""; }
+        public HideFlags hideFlags { get; set; }
+        public int GetInstanceID() => _id;
+        public override int GetHashCode() => _id;
+        public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
+        public override string ToString() => name + " (" + GetType().Name + ")";
+
+        internal static bool Alive(Object o) => !(o is null) && !o.destroyed;
+        public static bool operator ==(Object a, Object b)
+        {
+            bool la = Alive(a), lb = Alive(b);
+            if (!la || !lb) return la == lb && (!la || ReferenceEquals(a, b));
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => Alive(o);
+
+        public static void Destroy(Object obj) => Destroy(obj, 0f);
+        public static void Destroy(Object obj, float t)
+        {
+            if (!Alive(obj)) return;
+            Host.ScheduleDestroy(obj, t);
+        }
+        public static void DestroyImmediate(Object obj) { if (Alive(obj)) Host.DestroyNow(obj); }
+        public static void DontDestroyOnLoad(Object target)
+        {
+            var go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null) go.transform.root.gameObject.keptAcrossScenes = true;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object => (T)Host.Clone(original, null, null, null, false);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Host.Clone(original, parent, null, null, false);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Host.Clone(original, parent, null, null, worldPositionStays);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Host.Clone(original, null, position, rotation, false);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Host.Clone(original, parent, position, rotation, false);
+        public static Object Instantiate(Object original) => Host.Clone(original, null, null, null, false);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Host.Clone(original, null, position, rotation, false);
+
+        public static T FindObjectOfType<T>() where T : Object => FindObjectOfType<T>(false);
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object =>
+            FindObjectsOfType(typeof(T), includeInactive).Cast<T>().ToArray();
+        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type, false).FirstOrDefault();
+        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
+        {
+            var list = new List<Object>();
+            foreach (var go in Host.SceneObjects())
+            {
+                if (!includeInactive && !go.activeInHierarchy) continue;
+                if (type.IsInstanceOfType(go)) list.Add(go);
+                foreach (var c in go.components)
+                    if (type.IsInstanceOfType(c) && !c.destroyed
+                        && (includeInactive || !(c is Behaviour b) || b.enabled)) list.Add(c);
+            }
+            return list.ToArray();
+        }
+    }
+
+    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum Space { World, Self }
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeSelfFlag = true;
+        internal bool keptAcrossScenes;
+        internal bool isPrefab;
+        internal bool awakeDone;
+        public string tag = "Untagged";
+        public int layer;
+        public bool isStatic;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            isPrefab = Host.CreatingPrefab;
+            AddInternal(new Transform());
+            Host.Register(this);
+            foreach (var c in components) AddComponent(c);
+        }
+
+        public Transform transform => (Transform)components[0];
+        public GameObject gameObject => this;
+        public bool activeSelf => activeSelfFlag;
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (destroyed || !activeSelfFlag) return false;
+                var p = transform.parent;
+                return p == null || p.gameObject.activeInHierarchy;
+            }
+        }
+        public SceneManagement.Scene scene => Host.ActiveScene;
+
+        public void SetActive(bool value)
+        {
+            if (destroyed || activeSelfFlag == value) return;
+            var before = Host.ActiveStates(this);
+            activeSelfFlag = value;
+            Host.ActiveChanged(this, before);
+        }
+
+        internal Component AddInternal(Component c)
+        {
+            c.gameObject = this;
+            components.Add(c);
+            return c;
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type type)
+        {
+            if (type == typeof(Transform)) return transform;
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var rt in new[] { req.m_Type0, req.m_Type1 })
+                    if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+            var c = (Component)Activator.CreateInstance(type, true);
+            AddInternal(c);
+            c.OnAddedInternal();
+            Host.ComponentAdded(c);
+            return c;
+        }
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
+        public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            Collect(transform, includeInactive, list);
+            return list.ToArray();
+        }
+        static void Collect<T>(Transform t, bool includeInactive, List<T> list)
+        {
+            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
+            list.AddRange(t.gameObject.GetComponents<T>());
+            foreach (var child in t.children.ToArray()) Collect(child, includeInactive, list);
+        }
+        public T GetComponentInParent<T>()
+        {
+            for (var t = transform; t != null; t = t.parent)
+            {
+                var c = t.gameObject.GetComponent<T>();
+                if (c != null) return c;
+            }
+            return default;
+        }
+        public T[] GetComponentsInParent<T>()
+        {
+            var list = new List<T>();
+            for (var t = transform; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>());
+            return list.ToArray();
+        }
+        public bool CompareTag(string t) => tag == t;
+        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (var c in components.OfType<MonoBehaviour>().ToArray()) Host.Send(c, method, value);
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains("/"))
+            {
+                var parts = name.Trim('/').Split('/');
+                foreach (var root in Host.SceneObjects().Where(g => g.transform.parent == null && g.name == parts[0] && g.activeInHierarchy))
+                {
+                    var t = root.transform.Find(string.Join("/", parts.Skip(1)));
+                    if (parts.Length == 1) return root;
+                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+                return null;
+            }
+            return Host.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        }
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+        public static GameObject FindGameObjectWithTag(string tag) => Host.SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Host.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().mesh = new Mesh { name = type.ToString(), primitive = type };
+            go.AddComponent<MeshRenderer>();
+            switch (type)
+            {
+                case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
+                case PrimitiveType.Capsule:
+                case PrimitiveType.Cylinder: go.AddComponent<CapsuleCollider>(); break;
+                case PrimitiveType.Plane:
+                case PrimitiveType.Quad: go.AddComponent<MeshCollider>(); break;
+                default: go.AddComponent<BoxCollider>(); break;
+            }
+            return go;
+        }
+    }
+
+    public class Component : Object
+    {
+        GameObject _gameObject;
+        public GameObject gameObject { get => _gameObject; internal set => _gameObject = value; }
+        public Transform transform => _gameObject.transform;
+        public string tag { get => _gameObject.tag; set => _gameObject.tag = value; }
+        public new string name { get => _gameObject.name; set => _gameObject.name = value; }
+        internal virtual void OnAddedInternal() { }
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
+        public Component GetComponent(Type type) => gameObject.GetComponent(type);
+        public Component GetComponent(string type) => gameObject.GetComponent(type);
+        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
+        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
+        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
+        public T[] GetComponentsInParent<T>() => gameObject.GetComponentsInParent<T>();
+        public bool CompareTag(string t) => gameObject.tag == t;
+        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(method, value, options);
+    }
+
+    public class Behaviour : Component
+    {
+        bool _enabled = true;
+        public bool enabled
+        {
+            get => _enabled;
+            set
+            {
+                if (_enabled == value) return;
+                bool was = isActiveAndEnabled;
+                _enabled = value;
+                Host.EnabledChanged(this, was);
+            }
+        }
+        public bool isActiveAndEnabled => _enabled && !destroyed && gameObject != null && gameObject.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool awoken, started;
+        public bool useGUILayout = true;
+
+        public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
+        public Coroutine StartCoroutine(string methodName) =>
+            Host.StartCoroutine(this, (IEnumerator)Host.FindMethod(GetType(), methodName)?.Invoke(this, null));
+        public void StopCoroutine(Coroutine routine) => Host.StopCoroutine(routine);
+        public void StopCoroutine(IEnumerator routine) => Host.StopCoroutine(this, routine);
+        public void StopAllCoroutines() => Host.StopAllCoroutines(this);
+        public void Invoke(string methodName, float time) => Host.Invoke(this, methodName, time, -1);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.Invoke(this, methodName, time, repeatRate);
+        public void CancelInvoke() => Host.CancelInvoke(this, null);
+        public void CancelInvoke(string methodName) => Host.CancelInvoke(this, methodName);
+        public bool IsInvoking(string methodName) => Host.IsInvoking(this, methodName);
+        public static void print(object message) => Debug.Log(message);
+    }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform _parent;
+        internal readonly List<Transform> children = new List<Transform>();
+        Vector3 _localPosition;
+        Quaternion _localRotation = Quaternion.identity;
+        Vector3 _localScale = Vector3.one;
+
+        public Transform parent { get => _parent; set => SetParent(value, true); }
+        public Transform root { get { var t = this; while (t._parent != null) t = t._parent; return t; } }
+        public int childCount => children.Count;
+        public Transform GetChild(int index) => children[index];
+        public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
+        public void SetSiblingIndex(int i) { if (_parent == null) return; _parent.children.Remove(this); _parent.children.Insert(Mathf.Clamp(i, 0, _parent.children.Count), this); }
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+        public bool hasChanged { get; set; }
+
+        public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
+        public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
+        public Vector3 localScale { get => _localScale; set => _localScale = value; }
+        public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
+
+        public Vector3 position
+        {
+            get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
+            set => _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
+        }
+        public Quaternion rotation
+        {
+            get => _parent == null ? _localRotation : _parent.rotation * _localRotation;
+            set => _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
+        }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
+        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+
+        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == this) return;
+            Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
+            var before = Host.ActiveStates(gameObject);
+            _parent?.children.Remove(this);
+            _parent = p;
+            p?.children.Add(this);
+            if (worldPositionStays)
+            {
+                position = wp; rotation = wr;
+                var ps = p == null ? Vector3.one : p.lossyScale;
+                _localScale = new Vector3(ps.x != 0 ? ws.x / ps.x : ws.x, ps.y != 0 ? ws.y / ps.y : ws.y, ps.z != 0 ? ws.z / ps.z : ws.z);
+            }
+            if (p != null && p.gameObject.keptAcrossScenes) gameObject.keptAcrossScenes = false;
+            Host.ActiveChanged(gameObject, before);
+        }
+        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
+
+        public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            var local = Quaternion.Inverse(rotation) * (p - position);
+            var s = lossyScale;
+            return new Vector3(s.x != 0 ? local.x / s.x : 0, s.y != 0 ? local.y / s.y : 0, s.z != 0 ? local.z / s.z : 0);
+        }
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+        public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
+        public Vector3 InverseTransformVector(Vector3 v)
+        {
+            var local = Quaternion.Inverse(rotation) * v; var s = lossyScale;
+            return new Vector3(s.x != 0 ? local.x / s.x : 0, s.y != 0 ? local.y / s.y : 0, s.z != 0 ? local.z / s.z : 0);
+        }
+
+        public void Translate(Vector3 t) => Translate(t, Space.Self);
+        public void Translate(Vector3 t, Space space) => position += space == Space.Self ? TransformDirection(t) : t;
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+        public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
+        public void Rotate(Vector3 euler, Space space)
+        {
+            var q = Quaternion.Euler(euler);
+            if (space == Space.Self) _localRotation = _localRotation * q;
+            else rotation = q * rotation;
+        }
+        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+        public void Rotate(float x, float y, float z, Space space) => Rotate(new Vector3(x, y, z), space);
+        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
+        public void Rotate(Vector3 axis, float angle, Space space)
+        {
+            var q = Quaternion.AngleAxis(angle, axis);
+            if (space == Space.Self) _localRotation = _localRotation * q;
+            else rotation = q * rotation;
+        }
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            var q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            var d = worldPosition - position;
+            if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp);
+        }
+
+        public Transform Find(string n)
+        {
+            var parts = n.Split('/');
+            Transform cur = this;
+            foreach (var p in parts)
+            {
+                cur = cur.children.FirstOrDefault(c => c.gameObject.name == p);
+                if (cur == null) return null;
+            }
+            return cur;
+        }
+        public Transform FindChild(string n) => Find(n);
+        public bool IsChildOf(Transform p)
+        {
+            for (var t = this; t != null; t = t._parent) if (t == p) return true;
+            return false;
+        }
+    }
+
+    public class RectTransform : Transform
+    {
+        public enum Edge { Left, Right, Top, Bottom }
+        public enum Axis { Horizontal, Vertical }
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+        public Vector2 anchoredPosition;
+        public Vector2 sizeDelta = new Vector2(100, 100);
+        public Vector2 offsetMin
+        {
+            get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
+            set { var max = offsetMax; SetOffsets(value, max); }
+        }
+        public Vector2 offsetMax
+        {
+            get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
+            set { var min = offsetMin; SetOffsets(min, value); }
+        }
+        void SetOffsets(Vector2 min, Vector2 max)
+        {
+            sizeDelta = max - min;
+            anchoredPosition = min + Vector2.Scale(sizeDelta, pivot);
+        }
+        Vector2 ParentSize()
+        {
+            var p = parent as RectTransform;
+            return p == null ? new Vector2(Screen.width, Screen.height) : p.rect.size;
+        }
+        public Rect rect
+        {
+            get
+            {
+                var ps = ParentSize();
+                var size = new Vector2((anchorMax.x - anchorMin.x) * ps.x + sizeDelta.x, (anchorMax.y - anchorMin.y) * ps.y + sizeDelta.y);
+                return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
+            }
+        }
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            var ps = ParentSize();
+            if (axis == Axis.Horizontal) sizeDelta.x = size - (anchorMax.x - anchorMin.x) * ps.x;
+            else sizeDelta.y = size - (anchorMax.y - anchorMin.y) * ps.y;
+        }
+    }
+
+}

@@ -1,0 +1,423 @@
+// Stand-in for the engine's physics (UnityEngine): plain, with no solver and no collision
+// response. After each fixed step non-kinematic rigidbodies move by their velocity (gravity,
+// forces); colliders overlap by their world bounds and get the trigger / collision messages
+// (one side needs a Rigidbody or a CharacterController, as in the engine); Raycast, BoxCast and
+// SphereCast test the same boxes. Not the engine's code.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16,
+        FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+
+    public class PhysicMaterial : Object { public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness; }
+
+    public abstract class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+        public PhysicMaterial material, sharedMaterial;
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        /// <summary>The world box the overlap and cast tests use.</summary>
+        public abstract Bounds bounds { get; }
+        public Vector3 ClosestPoint(Vector3 p) => bounds.ClosestPoint(p);
+        internal bool Live => enabled && !destroyed && gameObject.activeInHierarchy;
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+        public override Bounds bounds => Renderer.WorldBox(transform, new Bounds(center, size));
+    }
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        public override Bounds bounds
+        {
+            get
+            {
+                var s = transform.lossyScale;
+                float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+                return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * r));
+            }
+        }
+    }
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f;
+        public int direction = 1;
+        public override Bounds bounds
+        {
+            get
+            {
+                var size = Vector3.one * (2f * radius);
+                size[direction] = Mathf.Max(height, 2f * radius);
+                return Renderer.WorldBox(transform, new Bounds(center, size));
+            }
+        }
+    }
+    public class MeshCollider : Collider
+    {
+        public bool convex;
+        public Mesh sharedMesh;
+        public override Bounds bounds =>
+            Renderer.WorldBox(transform, (sharedMesh ?? GetComponent<MeshFilter>()?.mesh)?.bounds ?? new Bounds(Vector3.zero, Vector3.one));
+    }
+
+    public class CharacterController : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f, slopeLimit = 45f, stepOffset = 0.3f, skinWidth = 0.08f, minMoveDistance;
+        public Vector3 velocity { get; private set; }
+        public bool isGrounded { get; private set; } = true;
+        public CollisionFlags collisionFlags { get; private set; }
+        public override Bounds bounds
+        {
+            get
+            {
+                var size = new Vector3(2f * radius, Mathf.Max(height, 2f * radius), 2f * radius);
+                return Renderer.WorldBox(transform, new Bounds(center, size));
+            }
+        }
+        /// <summary>Moves the transform at once by motion.</summary>
+        public CollisionFlags Move(Vector3 motion)
+        {
+            transform.position += motion;
+            velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
+            collisionFlags = CollisionFlags.Below;
+            return collisionFlags;
+        }
+        /// <summary>Moves by speed for this frame's time (no gravity: nothing here to land on).</summary>
+        public bool SimpleMove(Vector3 speed)
+        {
+            speed.y = 0;
+            Move(speed * Time.deltaTime);
+            return isGrounded;
+        }
+    }
+
+    [Serializable]
+    public struct WheelFrictionCurve
+    {
+        public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness;
+    }
+    public struct WheelHit
+    {
+        public Vector3 point, normal, forwardDir, sidewaysDir;
+        public float force, forwardSlip, sidewaysSlip;
+        public Collider collider;
+    }
+    public class WheelCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, suspensionDistance = 0.3f, mass = 20f, wheelDampingRate = 0.25f, forceAppPointDistance;
+        public float motorTorque, brakeTorque, steerAngle;
+        public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 0.4f, extremumValue = 1f, asymptoteSlip = 0.8f, asymptoteValue = 0.5f, stiffness = 1f };
+        public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 0.2f, extremumValue = 1f, asymptoteSlip = 0.5f, asymptoteValue = 0.75f, stiffness = 1f };
+        public JointSpring suspensionSpring;
+        public float rpm => attachedRigidbody == null ? 0f : Vector3.Dot(attachedRigidbody.velocity, transform.forward) / (2f * Mathf.PI * Mathf.Max(0.01f, radius)) * 60f;
+        public bool isGrounded => true;
+        public bool GetGroundHit(out WheelHit hit) { hit = new WheelHit { point = transform.position + Vector3.down * radius, normal = Vector3.up, collider = this }; return false; }
+        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius));
+        /// <summary>The wheel's transform pose, turned by the steer angle.</summary>
+        public void GetWorldPose(out Vector3 pos, out Quaternion quat)
+        {
+            pos = transform.TransformPoint(center);
+            quat = transform.rotation * Quaternion.Euler(0, steerAngle, 0);
+        }
+    }
+    public struct JointSpring { public float spring, damper, targetPosition; }
+    public struct SoftJointLimit { public float limit, bounciness, contactDistance; }
+
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody;
+        public Vector3 anchor, axis = Vector3.right, connectedAnchor;
+        public bool autoConfigureConnectedAnchor = true, enableCollision, enablePreprocessing = true;
+        public float breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity;
+    }
+    public class CharacterJoint : Joint
+    {
+        public Vector3 swingAxis = Vector3.up;
+        public SoftJointLimit lowTwistLimit, highTwistLimit, swing1Limit, swing2Limit;
+        public bool enableProjection;
+    }
+    public class FixedJoint : Joint { }
+    public class HingeJoint : Joint { }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity, angularVelocity, centerOfMass, inertiaTensor = Vector3.one;
+        public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f, sleepThreshold = 0.005f;
+        public bool useGravity = true, isKinematic, detectCollisions = true, freezeRotation;
+        public RigidbodyConstraints constraints;
+        public RigidbodyInterpolation interpolation;
+        public CollisionDetectionMode collisionDetectionMode;
+        internal Vector3 force, torque;
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
+
+        static Vector3 Change(Vector3 f, ForceMode mode, float mass, float dt) =>
+            mode == ForceMode.Force ? f * (dt / mass) : mode == ForceMode.Acceleration ? f * dt
+            : mode == ForceMode.Impulse ? f / mass : f;
+        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            velocity += Change(f, mode, Mathf.Max(1e-4f, mass), Time.fixedDeltaTime);
+        }
+        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
+        public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(f), mode);
+        public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            angularVelocity += Change(t, mode, Mathf.Max(1e-4f, mass), Time.fixedDeltaTime);
+        }
+        public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(t), mode);
+        public void AddForceAtPosition(Vector3 f, Vector3 point, ForceMode mode = ForceMode.Force)
+        {
+            AddForce(f, mode);
+            AddTorque(Vector3.Cross(point - worldCenterOfMass, f), mode);
+        }
+        public void AddExplosionForce(float force, Vector3 pos, float radius, float upwards = 0f, ForceMode mode = ForceMode.Force)
+        {
+            var d = worldCenterOfMass - pos;
+            float m = d.magnitude;
+            if (radius > 0 && m > radius) return;
+            AddForce((d.normalized + Vector3.up * upwards).normalized * force * (radius > 0 ? 1f - m / radius : 1f), mode);
+        }
+        public void MovePosition(Vector3 p) => transform.position = p;
+        public void MoveRotation(Quaternion r) => transform.rotation = r;
+        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
+        public void WakeUp() { }
+        public Vector3 GetPointVelocity(Vector3 p) => velocity + Vector3.Cross(angularVelocity, p - worldCenterOfMass);
+    }
+
+    public struct ContactPoint
+    {
+        public Vector3 point, normal;
+        public Collider thisCollider, otherCollider;
+    }
+    public class Collision
+    {
+        public Collider collider { get; internal set; }
+        public Rigidbody rigidbody => collider?.attachedRigidbody;
+        public GameObject gameObject => collider?.gameObject;
+        public Transform transform => collider?.transform;
+        public Vector3 relativeVelocity { get; internal set; }
+        public Vector3 impulse { get; internal set; }
+        internal ContactPoint[] _contacts = new ContactPoint[0];
+        public ContactPoint[] contacts => _contacts;
+        public int contactCount => _contacts.Length;
+        public ContactPoint GetContact(int i) => _contacts[i];
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point, normal;
+        public float distance;
+        public Collider collider { get; set; }
+        public Rigidbody rigidbody => collider?.attachedRigidbody;
+        public Transform transform => collider?.transform;
+    }
+
+    public static class Physics
+    {
+        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        public static bool queriesHitTriggers = true;
+        public const int DefaultRaycastLayers = -5;
+        public const int AllLayers = -1;
+        public const int IgnoreRaycastLayer = 4;
+        static readonly Dictionary<(Collider, Collider), bool> _contacts = new Dictionary<(Collider, Collider), bool>();
+
+        internal static void Reset() { _contacts.Clear(); gravity = new Vector3(0, -9.81f, 0); queriesHitTriggers = true; }
+        internal static void Forget(GameObject go)
+        {
+            foreach (var k in _contacts.Keys.Where(k => k.Item1.gameObject == go || k.Item2.gameObject == go).ToArray())
+                _contacts.Remove(k);
+        }
+
+        static Collider[] LiveColliders() =>
+            Object.FindObjectsOfType<Collider>().Where(c => c.Live).ToArray();
+
+        /// <summary>One physics step: move the bodies, then send the overlap messages.</summary>
+        internal static void Simulate(float dt)
+        {
+            foreach (var rb in Object.FindObjectsOfType<Rigidbody>())
+            {
+                if (rb.isKinematic) continue;
+                if (rb.useGravity) rb.velocity += gravity * dt;
+                if (rb.drag > 0) rb.velocity *= 1f / (1f + rb.drag * dt);
+                if (rb.angularDrag > 0) rb.angularVelocity *= 1f / (1f + rb.angularDrag * dt);
+                var c = rb.constraints;
+                var v = rb.velocity;
+                if ((c & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
+                if ((c & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
+                if ((c & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
+                rb.transform.position += v * dt;
+                var w = rb.angularVelocity;
+                if (!rb.freezeRotation && (c & RigidbodyConstraints.FreezeRotation) != RigidbodyConstraints.FreezeRotation && w.sqrMagnitude > 1e-10f)
+                    rb.transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * rb.transform.rotation;
+            }
+
+            var cols = LiveColliders();
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < cols.Length; i++)
+                for (int j = i + 1; j < cols.Length; j++)
+                {
+                    Collider a = cols[i], b = cols[j];
+                    var ra = a.attachedRigidbody; var rb = b.attachedRigidbody;
+                    if (ra != null && ra == rb) continue;
+                    bool aMoves = ra != null || a is CharacterController, bMoves = rb != null || b is CharacterController;
+                    if (!aMoves && !bMoves) continue;
+                    bool trigger = a.isTrigger || b.isTrigger;
+                    if (!trigger && !(ra != null && !ra.isKinematic) && !(rb != null && !rb.isKinematic)) continue;
+                    if (!a.bounds.Intersects(b.bounds)) continue;
+                    var key = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
+                    now.Add(key);
+                    bool known = _contacts.ContainsKey(key);
+                    _contacts[key] = trigger;
+                    if (trigger) Pair(key.Item1, key.Item2, known ? "OnTriggerStay" : "OnTriggerEnter");
+                    else if (!known) CollisionEnter(key.Item1, key.Item2);
+                }
+            foreach (var k in _contacts.Keys.ToArray())
+            {
+                if (now.Contains(k)) continue;
+                bool trig = _contacts[k];
+                _contacts.Remove(k);
+                if (trig && k.Item1.Live && k.Item2.Live) Pair(k.Item1, k.Item2, "OnTriggerExit");
+            }
+        }
+
+        static void Pair(Collider a, Collider b, string message)
+        {
+            Deliver(a, message, b);
+            Deliver(b, message, a);
+        }
+        static void Deliver(Collider self, string message, object arg)
+        {
+            if (!self.Live) return;
+            var targets = new List<GameObject> { self.gameObject };
+            var rb = self.attachedRigidbody;
+            if (rb != null && rb.gameObject != self.gameObject) targets.Add(rb.gameObject);
+            foreach (var go in targets)
+                foreach (var mb in go.GetComponents<MonoBehaviour>())
+                    if (mb.enabled && !go.destroyed && go.activeInHierarchy) Host.Send(mb, message, arg);
+        }
+        static void CollisionEnter(Collider a, Collider b)
+        {
+            var va = a.attachedRigidbody?.velocity ?? Vector3.zero;
+            var vb = b.attachedRigidbody?.velocity ?? Vector3.zero;
+            var point = a.bounds.ClosestPoint(b.bounds.center);
+            Deliver(a, "OnCollisionEnter", new Collision { collider = b, relativeVelocity = vb - va, _contacts = new[] { new ContactPoint { point = point, thisCollider = a, otherCollider = b, normal = (a.bounds.center - b.bounds.center).normalized } } });
+            Deliver(b, "OnCollisionEnter", new Collision { collider = a, relativeVelocity = va - vb, _contacts = new[] { new ContactPoint { point = point, thisCollider = b, otherCollider = a, normal = (b.bounds.center - a.bounds.center).normalized } } });
+        }
+
+        // ----- queries -----
+        static bool HitsTriggers(QueryTriggerInteraction q) => q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+
+        /// <summary>Ray against a box (slab test). A ray that starts inside the box does not hit it.</summary>
+        static bool RayBox(Vector3 o, Vector3 d, Bounds b, float max, out float dist, out Vector3 normal)
+        {
+            dist = 0; normal = Vector3.zero;
+            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+            int axisHit = 0; float sign = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                float oi = o[i], di = d[i], lo = b.min[i], hi = b.max[i];
+                if (Math.Abs(di) < 1e-8f) { if (oi < lo || oi > hi) return false; continue; }
+                float t1 = (lo - oi) / di, t2 = (hi - oi) / di;
+                float s = -1f;
+                if (t1 > t2) { var tmp = t1; t1 = t2; t2 = tmp; s = 1f; }
+                if (t1 > tmin) { tmin = t1; axisHit = i; sign = s; }
+                if (t2 < tmax) tmax = t2;
+                if (tmin > tmax) return false;
+            }
+            if (tmin < 0 || tmin > max) return false;
+            dist = tmin;
+            normal = Vector3.zero; normal[axisHit] = sign;
+            return true;
+        }
+
+        static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, Vector3 halfExtents, float maxDistance, QueryTriggerInteraction q, bool includeStartOverlaps)
+        {
+            var dir = direction.normalized;
+            var hits = new List<RaycastHit>();
+            bool triggers = HitsTriggers(q);
+            foreach (var c in LiveColliders())
+            {
+                if (c.isTrigger && !triggers) continue;
+                var b = c.bounds;
+                b.extents += halfExtents;
+                if (b.Contains(origin))
+                {
+                    if (includeStartOverlaps) hits.Add(new RaycastHit { collider = c, distance = 0, point = Vector3.zero, normal = -dir });
+                    continue;
+                }
+                if (RayBox(origin, dir, b, maxDistance, out var dist, out var n))
+                {
+                    var center = origin + dir * dist;
+                    hits.Add(new RaycastHit { collider = c, distance = dist, normal = n, point = c.bounds.ClosestPoint(center) });
+                }
+            }
+            hits.Sort((x, y) => x.distance.CompareTo(y.distance));
+            return hits;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            var hits = Cast(origin, direction, Vector3.zero, maxDistance, queryTriggerInteraction, false);
+            hitInfo = hits.FirstOrDefault();
+            return hits.Count > 0;
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Cast(origin, direction, Vector3.zero, maxDistance, queryTriggerInteraction, false).ToArray();
+
+        static int Fill(List<RaycastHit> hits, RaycastHit[] results)
+        {
+            int n = Math.Min(hits.Count, results.Length);
+            for (int i = 0; i < n; i++) results[i] = hits[i];
+            return n;
+        }
+        /// <summary>A box swept along direction; colliders it overlaps at the start count at distance 0.</summary>
+        public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            var box = new Bounds(Vector3.zero, Vector3.zero);
+            for (int i = 0; i < 8; i++)
+                box.Encapsulate(orientation * new Vector3((i & 1) == 0 ? -halfExtents.x : halfExtents.x, (i & 2) == 0 ? -halfExtents.y : halfExtents.y, (i & 4) == 0 ? -halfExtents.z : halfExtents.z));
+            return Fill(Cast(center, direction, box.extents, maxDistance, queryTriggerInteraction, true), results);
+        }
+        public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results) =>
+            BoxCastNonAlloc(center, halfExtents, direction, results, Quaternion.identity);
+        /// <summary>A sphere swept along direction; colliders it overlaps at the start count at distance 0.</summary>
+        public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Fill(Cast(origin, direction, Vector3.one * radius, maxDistance, queryTriggerInteraction, true), results);
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            var hits = Cast(origin, direction, Vector3.one * radius, maxDistance, queryTriggerInteraction, false);
+            hitInfo = hits.FirstOrDefault();
+            return hits.Count > 0;
+        }
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
+            LiveColliders().Where(c => (!c.isTrigger || HitsTriggers(q)) && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
+        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
+    }
+}
