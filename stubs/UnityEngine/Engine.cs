@@ -200,7 +200,13 @@ namespace UnityEngine
         }
         static void Set(string key, object v) { Values[key] = JsonSerializer.SerializeToElement(v); Save(); }
         public static void SetInt(string key, int v) => Set(key, v);
-        public static void SetFloat(string key, float v) => Set(key, v);
+        /// <summary>Kept with a decimal point, so a whole float (1) reads back as a float, not an int.</summary>
+        public static void SetFloat(string key, float v)
+        {
+            var s = v.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+            Values[key] = JsonDocument.Parse(s.Contains('.') || s.Contains('E') ? s : s + ".0").RootElement.Clone();
+            Save();
+        }
         public static void SetString(string key, string v) => Set(key, v ?? "");
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out var i) ? i : defaultValue;
