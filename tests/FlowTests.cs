@@ -1,5 +1,4 @@
 using SYMETIA;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
