@@ -303,7 +303,8 @@ namespace UnityEngine
             for (var t = type; t != null && m == null; t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(x => x.Name == name && !x.IsAbstract);
-            if (m != null && m.DeclaringType.Assembly == StubAssembly) m = null;
+            // The engine's own types take no messages; the asset libraries' behaviours (PathFollower, PlayerController) do.
+            if (m != null && m.DeclaringType.Assembly == StubAssembly && m.DeclaringType.Namespace.StartsWith("UnityEngine")) m = null;
             return _methods[(type, name)] = m;
         }
 
