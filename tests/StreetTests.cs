@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Reflection;
 using BrataVel.OffScreenIndicator;
 using PathCreation;
 using PathCreation.Examples;
@@ -150,13 +152,15 @@ public class StreetTests : GameTest
     }
 
     [Fact]
-    public void SectorHidesInDeactivatorZoneUnlessSeenAndWakesOnItsCycle()
+    public void SectorHidesInDeactivatorZoneUnlessSeenWakesOnItsCycleAndHoldsItsCars()
     {
         var sector = Sector(false);
+        var car = Car("Car", sector, 0, false);
         var far = Zone("Far", "deactivator", Vector3.zero, 10);
         Host.Run(0.2f);
         Assert.False(sector.mySector.activeSelf);
         Assert.True(sector.deactivation);
+        Assert.Equal(0f, car.GetComponent<spawn_cars>().timer);
 
         var cam = Zone("CameraOn", "camera_on", Vector3.zero, 10);
         Host.Run(0.2f);
@@ -170,6 +174,7 @@ public class StreetTests : GameTest
         sector.no_activator = false;
         Host.Run(10.2f);
         Assert.True(sector.mySector.activeSelf);
+        Assert.Equal(0f, car.transform.position.z);
     }
 
     [Fact]
@@ -192,5 +197,253 @@ public class StreetTests : GameTest
         traffic_option.traffic = 0;
         Host.Step();
         Assert.False(traffic.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void CarIsEnteredDrivenLitSentHomeAndLeft()
+    {
+        SceneManager.LoadScene("NewController");
+        Host.Step();
+        Go("Player").SetActive(false);
+        new GameObject("HitDetector").AddComponent<hit_detector>();
+        var car = new GameObject("PlayerCar") { tag = "car" };
+        car.transform.position = new Vector3(0, 0.5f, 40);
+        var rb = car.AddComponent<Rigidbody>();
+        rb.useGravity = false; // no wheel contact in the stand-in
+        car.AddComponent<BoxCollider>().size = new Vector3(2, 1.4f, 4);
+        new GameObject("LADA_body").transform.SetParent(car.transform, false);
+        foreach (var x in new[] { -0.8f, 0.8f })
+            foreach (var z in new[] { 1.3f, -1.3f })
+                Child(car, "Wheel", new Vector3(x, 0, z), Vector3.one).AddComponent<WheelCollider>();
+        var ms = car.AddComponent<MSVehicleControllerFree>();
+        ms.lights = new GameObject("Headlights");
+        ms.lights.transform.SetParent(car.transform, false);
+        ms.teleport = new GameObject("CarHome");
+        ms.teleport.transform.position = new Vector3(30, 0.5f, -30);
+        var watcher = car.AddComponent<Cp67ZhiguliWatcher>();
+        var hint = Zone("EnterHint", "Untagged", car.transform.position, 8, false).AddComponent<vehicle_mouse>();
+        hint.text = Scenes.Panel("HintText", Go("HUD").transform);
+        hint.text.SetActive(false);
+        Host.Run(0.1f);
+        Assert.Equal(980f, rb.mass);
+        Assert.False(ms.lights.activeSelf);
+        Assert.True(hint.text.activeSelf);
+
+        ms.EnterInVehicle();
+        Host.SetAxis("Vertical", 1);
+        Host.SetAxis("Horizontal", -1);
+        Host.Press(KeyCode.Space);
+        Host.Run(0.1f);
+        var wheels = car.GetComponentsInChildren<WheelCollider>();
+        Assert.Equal(-35f, wheels[0].steerAngle, 3);
+        Assert.Equal(600f, wheels[0].motorTorque, 3);
+        Assert.Equal(900f, wheels[1].motorTorque, 3);
+        Assert.Equal(0f, wheels[0].brakeTorque);
+        Assert.Equal(4480f, wheels[1].brakeTorque);
+        Assert.True(ms.lights.activeSelf);
+        Assert.True(Go("SYMETIA_ChaseCam").activeSelf);
+        Assert.True(Cp67Achievements.IsUnlocked("ACH_ZHIGULI"));
+        Assert.False(watcher.enabled);
+        Key(KeyCode.F);
+        Assert.False(ms.lights.activeSelf);
+
+        rb.velocity = car.transform.forward * 10;
+        Host.Step();
+        Assert.Equal(36f, hit_detector.speed_active, 1);
+        Assert.True(hit_detector.hit);
+
+        Go("Car1").transform.position = new Vector3(99, 0, 99);
+        Key(KeyCode.L);
+        Assert.Equal(ms.teleport.transform.position, car.transform.position);
+        Assert.Equal(Vector3.zero, rb.velocity);
+        Host.Run(0.1f);
+        Assert.Equal(new Vector3(20, 0, 20), Go("Car1").transform.position);
+        Assert.False(hint.text.activeSelf);
+
+        ms.ExitTheVehicle();
+        Host.Run(0.1f);
+        Assert.Equal(0f, wheels[1].motorTorque);
+        Assert.Equal(1280f, wheels[1].brakeTorque, 3);
+        Assert.False(Go("SYMETIA_ChaseCam").activeSelf);
+        Zone("HomeGate", "teleport_home", new Vector3(60, 0.5f, 0), 4, false);
+        car.transform.position = new Vector3(60, 0.5f, 0);
+        Host.Run(0.1f);
+        Assert.Equal(ms.teleport.transform.position, car.transform.position);
+    }
+
+    [Fact]
+    public void HornHoldsOnGAndCountsToItsAchievementAndFTogglesTheFlashlight()
+    {
+        var player = Scenes.Player(Vector3.zero);
+        var horn = player.AddComponent<player_horn>();
+        horn.horn = new GameObject("Horn");
+        horn.horn.SetActive(false);
+        var flashlight = player.AddComponent<light_player>();
+        flashlight.lights = new GameObject("Flashlight");
+        flashlight.lights.SetActive(false);
+        Host.Press(KeyCode.G);
+        Host.Run(0.1f);
+        Assert.True(horn.horn.activeSelf);
+        Assert.Equal(1, Cp67Achievements.GetStat("horn"));
+        Assert.False(Cp67Achievements.IsUnlocked("ACH_HORN_67"));
+        Host.Release(KeyCode.G);
+        Host.Step();
+        Assert.False(horn.horn.activeSelf);
+        PlayerPrefs.SetInt("SYMETIA_STAT_horn", 66);
+        Key(KeyCode.G);
+        Assert.True(Cp67Achievements.IsUnlocked("ACH_HORN_67"));
+
+        Key(KeyCode.F);
+        Assert.True(flashlight.lights.activeSelf);
+        Key(KeyCode.F);
+        Assert.False(flashlight.lights.activeSelf);
+    }
+
+    [Fact]
+    public void TriggerZonesSwitchStreetLightAimMarkerAndEnemyTrigger()
+    {
+        var player = Scenes.Player(new Vector3(50, 0, -50));
+        var camera = player.transform.Find("Camera").gameObject;
+        camera.AddComponent<SphereCollider>().isTrigger = true;
+        camera.AddComponent<Rigidbody>().isKinematic = true;
+        var lamp = Zone("LampZone", "Untagged", Vector3.zero, 10, false).AddComponent<light_active>();
+        lamp.light_obj = new GameObject("Lamp");
+        var aim = Zone("AimZone", "Untagged", new Vector3(50, 1.6f, 0), 4, false).AddComponent<obj_activ_trigger>();
+        aim.pricel = new GameObject("Pricel");
+        var enemy = Zone("Enemy", "Untagged", new Vector3(100, 0, 0), 1).AddComponent<enemy_deactiv>();
+        enemy.trigger = new GameObject("EnemyTrigger");
+        var safe = Zone("SafeZone", "safe_zone", new Vector3(100, 0, 50), 10, false);
+        var cameraLight = Zone("CameraLight", "camera_light", new Vector3(0, 0, -50), 1);
+        var cameraOn = Zone("CameraOn", "camera_on", new Vector3(0, 0, -50), 1);
+        Host.Run(0.1f);
+        Assert.False(lamp.light_obj.activeSelf);
+        Assert.False(aim.pricel.activeSelf);
+        Assert.True(enemy.trigger.activeSelf);
+
+        cameraLight.transform.position = Vector3.zero;
+        cameraOn.transform.position = Vector3.zero;
+        player.transform.position = new Vector3(50, 0, 0);
+        safe.transform.position = new Vector3(100, 0, 0);
+        Host.Run(0.1f);
+        Assert.True(lamp.light_obj.activeSelf);
+        Assert.True(aim.pricel.activeSelf);
+        Assert.False(enemy.trigger.activeSelf);
+
+        cameraOn.transform.position = new Vector3(0, 0, -50);
+        player.transform.position = new Vector3(50, 0, -50);
+        safe.transform.position = new Vector3(100, 0, 50);
+        Host.Run(0.1f);
+        Assert.False(lamp.light_obj.activeSelf);
+        Assert.False(aim.pricel.activeSelf);
+        Assert.True(enemy.trigger.activeSelf);
+    }
+
+    [Fact]
+    public void RadioStepsStationsWrapsFromOffAdvancesSavesHeardMaskAndAnnounces()
+    {
+        new GameObject("HUD").AddComponent<Cp67Hud>();
+        var r = new GameObject("Radio").AddComponent<radio>();
+        r.mySource = r.gameObject.AddComponent<AudioSource>();
+        Host.Step();
+        Assert.Equal(new[] { "Night_Drive", "Street_Beat", "Zhiguli_Blues" }, System.Array.ConvertAll(r.myAudio, c => c.name));
+        Assert.True(r.mySource.isPlaying);
+        Assert.Contains("Radio City 67 FM: " + r.myAudio[r.toPlay].name.Replace('_', ' '), Host.GuiLabels);
+        Assert.False(Cp67Achievements.IsUnlocked("ACH_RADIO"));
+
+        for (int i = r.toPlay; i < 3; i++) Key(KeyCode.R);
+        Host.Run(0.5f);
+        Assert.Equal(3, r.toPlay);
+        Assert.False(r.mySource.isPlaying);
+        Assert.Contains("Radio off", Host.GuiLabels);
+
+        Key(KeyCode.R);
+        Assert.Equal(0, r.toPlay);
+        Assert.Equal("Night_Drive", r.mySource.clip.name);
+        Assert.Contains("Radio City 67 FM: Night Drive", Host.GuiLabels);
+        Key(KeyCode.R);
+        Assert.Equal(7, PlayerPrefs.GetInt("SYMETIA_RADIO_MASK"));
+        Assert.True(Cp67Achievements.IsUnlocked("ACH_RADIO"));
+
+        Host.Run(4.2f);
+        Assert.True(r.mySource.isPlaying);
+        Assert.NotEqual(0f, r.mySource.time);
+    }
+
+    [Fact]
+    public void FlycamTurnsByMouseAndMovesByAxesShiftAndQ()
+    {
+        var cam = new GameObject("Flycam").AddComponent<ExtendedFlycam>().transform;
+        Host.SetAxis("Mouse X", 1);
+        Host.Step(0.5f);
+        Assert.Equal(45f, cam.eulerAngles.y, 3);
+        Host.SetAxis("Mouse X", 0);
+        Host.SetAxis("Vertical", 1);
+        Host.Step(0.5f);
+        Assert.True((cam.position - new Vector3(1, 0, 1).normalized * 5).magnitude < 1e-3f);
+        Host.Press(KeyCode.LeftShift);
+        Host.Step(0.5f);
+        Assert.True((cam.position - new Vector3(1, 0, 1).normalized * 20).magnitude < 1e-3f);
+        Host.Release(KeyCode.LeftShift);
+        Host.SetAxis("Vertical", 0);
+        Host.Press(KeyCode.Q);
+        Host.Step(0.5f);
+        Assert.Equal(2f, cam.position.y, 3);
+        Host.Release(KeyCode.Q);
+        Host.SetAxis("Mouse Y", 10);
+        Host.Step(1f);
+        Assert.True((cam.forward - Vector3.up).magnitude < 1e-3f);
+    }
+
+    [Fact]
+    public void DropdownSampleShowsBothValuesOrAsksForASelection()
+    {
+        var canvas = Scenes.Canvas().transform;
+        var sample = canvas.gameObject.AddComponent<DropdownSample>();
+        var drops = new TMP_Dropdown[2];
+        for (int i = 0; i < 2; i++)
+        {
+            drops[i] = Scenes.Panel("Dropdown" + i, canvas).AddComponent<TMP_Dropdown>();
+            drops[i].AddOptions(new List<string> { "A", "B", "C" });
+        }
+        drops[1].value = -1;
+        var fields = new object[] { Scenes.Text("Result", canvas, ""), drops[0], drops[1] };
+        var names = new[] { "text", "dropdownWithoutPlaceholder", "dropdownWithPlaceholder" };
+        for (int i = 0; i < 3; i++)
+            typeof(DropdownSample).GetField(names[i], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sample, fields[i]);
+        Scenes.Button("Submit", canvas, sample.OnButtonClick);
+        Host.Step();
+        Click("Submit");
+        Assert.Equal("Error: Please make a selection", Text("Result"));
+        drops[0].value = 2;
+        drops[1].value = 1;
+        Click("Submit");
+        Assert.Equal("Selected values:\n2 - 1", Text("Result"));
+    }
+
+    [Fact]
+    public void IndicatorProjectsTargetsAndClampsArrowsToTheEdgesAlsoFromBehind()
+    {
+        var cam = new GameObject("MainCamera").AddComponent<Camera>();
+        var centre = new Vector3(Screen.width, Screen.height, 0) / 2f;
+        var bounds = centre * 0.9f;
+        var ahead = OffScreenIndicatorCore.GetScreenPosition(cam, new Vector3(0, 0, 10));
+        Assert.Equal(centre, new Vector3(ahead.x, ahead.y, 0));
+        Assert.True(OffScreenIndicatorCore.IsTargetVisible(ahead));
+
+        float angle = 1;
+        Vector3 Arrow(Vector3 target)
+        {
+            var p = OffScreenIndicatorCore.GetScreenPosition(cam, target);
+            Assert.False(OffScreenIndicatorCore.IsTargetVisible(p));
+            OffScreenIndicatorCore.GetArrowIndicatorPositionAndAngle(ref p, ref angle, centre, bounds);
+            return p;
+        }
+        Assert.Equal(centre + new Vector3(bounds.x, 0, 0), Arrow(new Vector3(100, 0, 10)));
+        Assert.Equal(0f, angle);
+        var top = Arrow(new Vector3(10, 100, 10));
+        Assert.Equal(centre.y + bounds.y, top.y, 2);
+        Assert.InRange(top.x, centre.x, centre.x + bounds.x);
+        Assert.Equal(centre + new Vector3(bounds.x, 0, 0), Arrow(new Vector3(5, 0, -10)));
+        Assert.Equal(0f, angle);
     }
 }
