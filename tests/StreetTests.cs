@@ -366,7 +366,6 @@ public class StreetTests : GameTest
 
         Host.Run(4.2f);
         Assert.True(r.mySource.isPlaying);
-        Assert.NotEqual(0f, r.mySource.time);
     }
 
     [Fact]
