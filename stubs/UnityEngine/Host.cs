@@ -303,7 +303,7 @@ namespace UnityEngine
             for (var t = type; t != null && m == null; t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(x => x.Name == name && !x.IsAbstract);
-            if (m != null && m.DeclaringType.Assembly == StubAssembly) m = null;
+            if (m != null && m.DeclaringType.Assembly == StubAssembly && m.DeclaringType.Namespace == "UnityEngine") m = null;
             return _methods[(type, name)] = m;
         }
 
