@@ -22,6 +22,41 @@ public class StoryTests : GameTest
         return g.AddComponent<T>();
     }
 
+    static T Wire<T>(T c) where T : Component
+    {
+        foreach (var f in typeof(T).GetFields())
+            if (f.FieldType == typeof(GameObject) && f.GetValue(c) == null) f.SetValue(c, Obj(typeof(T).Name + "." + f.Name));
+        return c;
+    }
+
+    static GameObject Player(Vector3 at)
+    {
+        Scenes.Ground();
+        var p = Scenes.Player(at);
+        var cam = p.transform.Find("Camera").gameObject;
+        cam.AddComponent<SphereCollider>().radius = 0.2f;
+        cam.AddComponent<Rigidbody>().isKinematic = true;
+        return p;
+    }
+
+    // The player camera's distance display with its destination zone (target_menu) at zoneAt.
+    static target_mission Distance(GameObject player, Vector3 zoneAt)
+    {
+        var canvas = Scenes.Canvas("HUD").transform;
+        var t = player.transform.Find("Camera").gameObject.AddComponent<target_mission>();
+        t.player = player;
+        t.target = Obj("Marker");
+        t.target.transform.position = new Vector3(0, 0, 200);
+        t.panel = Scenes.Panel("DistancePanel", canvas);
+        t.text = Scenes.Text("DistanceText", t.panel.transform, "");
+        var m = Zone<target_menu>("TargetZone", zoneAt);
+        m.player = player;
+        m.target = t.target;
+        m.target_podsv = Obj("Highlight", false);
+        m.cameras = new[] { t.gameObject };
+        return t;
+    }
+
     static void Walk(float axis, float seconds)
     {
         Host.SetAxis("Vertical", axis);
@@ -59,5 +94,146 @@ public class StoryTests : GameTest
         Assert.False(d.text.activeSelf);
         Key(KeyCode.Return);
         Assert.Equal(1, d.numberDialog);
+    }
+
+    static start_catscene Cutscene(GameObject player)
+    {
+        Distance(player, new Vector3(0, 1, 50));
+        var canvas = Scenes.Canvas().transform;
+        var c = Obj("CutsceneCamera");
+        c.AddComponent<Camera>();
+        var s = Wire(c.AddComponent<start_catscene>());
+        s.player = player;
+        s.camera_start = player.transform.Find("Camera").gameObject;
+        s.dialog = Scenes.Panel("Caption", canvas);
+        s.text = Scenes.Text("CaptionText", s.dialog.transform, "");
+        return s;
+    }
+
+    [Fact]
+    public void IntroCutsceneCaptionsThenReturnHandsOverOnce()
+    {
+        var player = Player(Vector3.zero);
+        var s = Cutscene(player);
+        var control = player.GetComponent<PlayerController>();
+        Host.Run(11f);
+        Assert.False(control.enabled);
+        Assert.False(s.canvas_deactiv1.activeSelf || s.deactiv4.activeSelf || s.camera_start.activeSelf || s.task.activeSelf || s.dialog.activeSelf);
+        Host.Run(2f);
+        Assert.True(s.dialog.activeSelf);
+        Assert.Equal("The year is 2067. The planet's ecology is ruined, the cities are choking.", Text("CaptionText"));
+        langue_setting.langue = 0;
+        Host.Run(14f);
+        Assert.StartsWith("Даже старые жигули", Text("CaptionText"));
+        var images = Wire(Obj("Images").AddComponent<text_catscene>());
+        Host.Step();
+        Assert.True(images.gameObject.activeSelf);
+        Key(KeyCode.Return);
+        Assert.False(images.gameObject.activeSelf);
+        Assert.True(control.enabled && s.canvas_deactiv1.activeSelf && s.camera_start.activeSelf && s.task.activeSelf);
+        Assert.False(s.dialog.activeSelf || s.GetComponent<Camera>().enabled);
+        control.enabled = false;
+        Key(KeyCode.Return);
+        Host.Run(20f);
+        Assert.False(control.enabled || s.dialog.activeSelf);
+        Assert.True(s.gameObject.activeSelf);
+        Host.Run(26f);
+        Assert.False(s.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void IntroHandsOverAt67WhileImagesSwapAndBlackScreenFades()
+    {
+        var player = Player(Vector3.zero);
+        var s = Cutscene(player);
+        var images = Wire(Obj("Images").AddComponent<text_catscene>());
+        var black = Obj("Black").AddComponent<black_screen>();
+        black.img = Scenes.Panel("BlackImage", Scenes.Canvas().transform).GetComponent<UnityEngine.UI.Image>();
+        black.curve = AnimationCurve.Linear(0, 0, 1, 1);
+        Host.Run(5f);
+        Assert.Equal(0.5f, black.img.color.a, 1);
+        Assert.True(images.image1.activeSelf);
+        Assert.False(images.image2.activeSelf);
+        Host.Run(3f);
+        Assert.False(images.image1.activeSelf);
+        Assert.True(images.image2.activeSelf);
+        Host.Run(5f);
+        Assert.False(images.gameObject.activeSelf);
+        Assert.Equal(0f, black.img.color.a, 1);
+        s.canvas_deactiv2.SetActive(true);
+        s.camera_start.GetComponent<target_mission>().active_rasst = true;
+        Host.Step();
+        Assert.False(s.canvas_deactiv2.activeSelf || s.camera_start.GetComponent<target_mission>().active_rasst);
+        Host.Run(53.5f);
+        Assert.False(player.GetComponent<PlayerController>().enabled);
+        Assert.StartsWith("Detective Marcus", Text("CaptionText"));
+        Host.Run(0.6f);
+        Assert.True(player.GetComponent<PlayerController>().enabled && s.task.activeSelf);
+        Assert.False(s.dialog.activeSelf);
+    }
+
+    static tasks Tasks(GameObject player)
+    {
+        var t = Wire(Obj("Tasks").AddComponent<tasks>());
+        t.camera_start = Distance(player, new Vector3(0, 1, 50)).gameObject;
+        t.targets = new[] { Go("TargetZone") };
+        var music = t.music.AddComponent<AudioSource>();
+        music.clip = AudioClip.Create("tick", 8000, 1, 8000, false);
+        music.loop = true;
+        music.Play();
+        t.camera_start.GetComponent<target_mission>().active_rasst = false;
+        return t;
+    }
+
+    [Fact]
+    public void TasksStepOnEReturnReturn()
+    {
+        var t = Tasks(Player(Vector3.zero));
+        Host.Step();
+        Assert.True(t.task1.activeSelf && t.music.GetComponent<AudioSource>().isPlaying);
+        Assert.False(t.task2.activeSelf || t.task3.activeSelf || t.dialog.activeSelf || Go("DistancePanel").activeSelf);
+        Key(KeyCode.Return);
+        Assert.False(t.task3.activeSelf);
+        Key(KeyCode.E);
+        Host.Step();
+        Assert.False(t.task1.activeSelf || t.music.GetComponent<AudioSource>().isPlaying);
+        Assert.True(t.task2.activeSelf && t.text_target.activeSelf && t.dialog.activeSelf && Go("DistancePanel").activeSelf);
+        Assert.True(Find<target_menu>("TargetZone").rasst);
+        Key(KeyCode.Return);
+        Assert.True(t.task3.activeSelf);
+        Assert.False(t.task2.activeSelf);
+        Key(KeyCode.Return);
+        Assert.False(t.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TargetMenuSetsDestinationAndDistanceShowsUntilNear()
+    {
+        var player = Player(Vector3.zero);
+        var t = Distance(player, new Vector3(0, 1, 4));
+        var menu = Find<target_menu>("TargetZone");
+        t.active_rasst = false;
+        Key(KeyCode.Return);
+        Assert.Equal(new Vector3(0, 0, 200), t.target.transform.position);
+        Walk(1, 1f);
+        Assert.True(menu.target_podsv.activeSelf);
+        menu.vector_position = t.transform.position + new Vector3(0, 0, 20.4f);
+        Key(KeyCode.Return);
+        Host.Step();
+        Assert.Equal(menu.vector_position, t.target.transform.position);
+        Assert.Equal("Target distance: 20m", Text("DistanceText"));
+        Assert.True(t.panel.activeSelf && t.target.activeSelf);
+        langue_setting.langue = 0;
+        Host.Step();
+        Assert.Equal("Расстояние до цели: 20м", Text("DistanceText"));
+        Key(KeyCode.P);
+        Host.Run(0.1f);
+        Assert.False(t.panel.activeSelf || t.active_rasst);
+        menu.vector_position = t.transform.position + new Vector3(0, 0, 4.4f);
+        Key(KeyCode.Return);
+        Host.Step();
+        Assert.Equal("Расстояние до цели: 4м", Text("DistanceText"));
+        Walk(1, 1f);
+        Assert.False(t.panel.activeSelf || t.target.activeSelf || menu.rasst || menu.target_podsv.activeSelf);
     }
 }
