@@ -236,4 +236,179 @@ public class StoryTests : GameTest
         Walk(1, 1f);
         Assert.False(t.panel.activeSelf || t.target.activeSelf || menu.rasst || menu.target_podsv.activeSelf);
     }
+
+    static mission_complete Missions()
+    {
+        var m = Wire(Obj("Missions").AddComponent<mission_complete>());
+        m.drons_mis1 = 2;
+        m.drons_mis2 = 4;
+        var d = Obj("DroneText").AddComponent<dron_text_script>();
+        d.text = Scenes.Text("DroneCount", m.text_dron.transform, "");
+        return m;
+    }
+
+    static GameObject Mover(string tag, Vector3 at)
+    {
+        var g = Obj(tag);
+        g.tag = tag;
+        g.transform.position = at;
+        g.AddComponent<BoxCollider>();
+        g.AddComponent<Rigidbody>().isKinematic = true;
+        return g;
+    }
+
+    static void Lines(Component c, string suffix, System.Func<int, object> value)
+    {
+        for (int i = 1; i <= 10; i++) c.GetType().GetField("message" + i + suffix).SetValue(c, value(i));
+    }
+
+    [Fact]
+    public void DroneDialogCountsOneDroneShowsTheNoticeAndSaves()
+    {
+        Player(Vector3.zero);
+        var m = Missions();
+        var d = Dialog(new Vector3(0, 1, 4), "Drone");
+        d.dron = true;
+        d.remove_dialog = false;
+        Walk(1, 1f);
+        Assert.Equal("Drone", Text("DialogText"));
+        Assert.Equal(0, m.drons);
+        Key(KeyCode.Return);
+        Host.Run(0.1f);
+        Assert.False(d.text.activeSelf);
+        Assert.Equal(1, m.drons);
+        Assert.Equal(1, PlayerPrefs.GetInt("Drons"));
+        Assert.True(m.text_dron.activeSelf);
+        Assert.Equal("Drone assembled! Total collected 1/2", Text("DroneCount"));
+        Host.Run(5f);
+        Assert.Equal(1, m.drons);
+        Assert.False(m.text_dron.activeSelf);
+    }
+
+    [Fact]
+    public void CarDialogPagesForTheCarAndSwitchesItsTargets()
+    {
+        var player = Player(Vector3.zero);
+        var t = Distance(player, new Vector3(0, 1, 50));
+        var menu = Find<target_menu>("TargetZone");
+        var m = Missions();
+        var d = Zone<dialog_system_car>("CarDialog", new Vector3(10, 1, 4));
+        d.text = Scenes.Panel("CarPanel", Scenes.Canvas().transform);
+        d.text_dialog = Scenes.Text("CarText", d.text.transform, "");
+        d.message = new[] { "Машина 0", "Машина 1" };
+        d.messageeng = new[] { "Car 0", "Car 1" };
+        d.targets = new[] { menu.gameObject };
+        d.camera_start = t.gameObject;
+        d.dron = true;
+        d.remove_dialog = false;
+        var car = Mover("car_player", new Vector3(10, 0.5f, 0));
+        Host.Step();
+        player.SetActive(false);
+        car.transform.position = new Vector3(10, 0.5f, 3.5f);
+        Host.Run(0.1f);
+        Assert.True(d.text.activeSelf && menu.block_car);
+        Assert.False(menu.rasst || menu.block_rasst || t.active_rasst);
+        Assert.Equal("Car 0", Text("CarText"));
+        Key(KeyCode.Return);
+        Assert.Equal("Car 1", Text("CarText"));
+        Key(KeyCode.Return);
+        Host.Run(0.1f);
+        Assert.False(d.text.activeSelf);
+        Assert.Equal(1, m.drons);
+        Assert.True(m.drons_text);
+        car.transform.position = new Vector3(10, 0.5f, 0);
+        Host.Run(0.1f);
+        Key(KeyCode.Return);
+        Assert.Equal(2, d.numberDialog);
+    }
+
+    [Fact]
+    public void NpcDialogShowsARandomTalkToTheObserverLineByLine()
+    {
+        var n = Zone<npc_dialogs>("Npc", new Vector3(0, 1, 4));
+        n.text = Scenes.Panel("NpcPanel", Scenes.Canvas().transform);
+        n.text_dialog = Scenes.Text("NpcText", n.text.transform, "");
+        Lines(n, "", i => new[] { "R" + i + ".0", "R" + i + ".1" });
+        Lines(n, "eng", i => new[] { "E" + i + ".0", "E" + i + ".1" });
+        var observer = Mover("obzor_npc", Vector3.zero);
+        Host.Step();
+        Key(KeyCode.Return);
+        Assert.Equal(0, n.numberDialog);
+        observer.transform.position = new Vector3(0, 0.5f, 3.5f);
+        Host.Run(0.1f);
+        var line = Text("NpcText");
+        Assert.Matches(@"^E([1-9]|10)\.0$", line);
+        Assert.True(n.text.activeSelf);
+        Key(KeyCode.Return);
+        Assert.Equal(line.Replace(".0", ".1"), Text("NpcText"));
+        Key(KeyCode.Return);
+        Host.Run(0.1f);
+        Assert.False(n.text.activeSelf);
+        observer.transform.position = Vector3.zero;
+        Host.Run(0.1f);
+        Assert.Equal(0, n.numberDialog);
+        langue_setting.langue = 0;
+        observer.transform.position = new Vector3(0, 0.5f, 3.5f);
+        Host.Run(0.1f);
+        Assert.Matches(@"^R([1-9]|10)\.0$", Text("NpcText"));
+    }
+
+    [Fact]
+    public void HitRemarkShowsForThreeSecondsOnAHitFastEnough()
+    {
+        Obj("HitDetector").AddComponent<hit_detector>();
+        var d = Zone<dialog_hit_cars>("HitRemarks", new Vector3(0, 1, 4));
+        d.text = Scenes.Panel("HitPanel", Scenes.Canvas().transform);
+        d.text_dialog = Scenes.Text("HitText", d.text.transform, "");
+        Lines(d, "", i => "R" + i);
+        Lines(d, "eng", i => "E" + i);
+        d.text.SetActive(false);
+        var car = Mover("hit", Vector3.zero);
+        var npc = Mover("hit2", Vector3.zero);
+        hit_detector.speed_active = 15;
+        Host.Step();
+        car.transform.position = new Vector3(0, 0.5f, 3.5f);
+        Host.Run(0.1f);
+        Assert.False(d.text.activeSelf);
+        npc.transform.position = car.transform.position;
+        Host.Run(0.1f);
+        Assert.True(d.text.activeSelf);
+        Assert.Matches(@"^E([1-9]|10)$", Text("HitText"));
+        Host.Run(3f);
+        Assert.False(d.text.activeSelf);
+        npc.transform.position = car.transform.position = Vector3.zero;
+        hit_detector.speed_active = 25;
+        Host.Run(0.1f);
+        car.transform.position = new Vector3(0, 0.5f, 3.5f);
+        Host.Run(0.1f);
+        Assert.True(d.text.activeSelf);
+    }
+
+    [Fact]
+    public void DialogWanPagesOnReturnAndRestartHoldsDialogsAtLineZero()
+    {
+        var w = Wire(Obj("Wan").AddComponent<dialog_wan>());
+        w.text_dialog = Scenes.Text("WanText", Scenes.Canvas().transform, "");
+        w.message = new[] { "Р0", "Р1" };
+        w.messageeng = new[] { "L0", "L1" };
+        Host.Step();
+        Assert.Equal("L0", Text("WanText"));
+        Assert.False(w.dialogs_ost.activeSelf || w.dialogs_ost2.activeSelf);
+        Key(KeyCode.Return);
+        Assert.Equal("L1", Text("WanText"));
+        Key(KeyCode.Return);
+        Assert.False(w.gameObject.activeSelf);
+
+        Player(Vector3.zero);
+        var d = Dialog(new Vector3(0, 1, 4), "Line 0", "Line 1");
+        Walk(1, 1f);
+        dialog_restart.restart = true;
+        Key(KeyCode.Return);
+        Host.Run(0.1f);
+        Assert.Equal(0, d.numberDialog);
+        Assert.Equal("Line 0", Text("DialogText"));
+        dialog_restart.restart = false;
+        Key(KeyCode.Return);
+        Assert.Equal("Line 1", Text("DialogText"));
+    }
 }
