@@ -411,4 +411,286 @@ public class StoryTests : GameTest
         Key(KeyCode.Return);
         Assert.Equal("Line 1", Text("DialogText"));
     }
+
+    static trigger_mission_complete Checkpoint(float z, int stage1, int stage2, int stage3)
+    {
+        var c = Zone<trigger_mission_complete>("Checkpoint" + z, new Vector3(0, 1, z));
+        c.mission_complete1 = stage1;
+        c.mission_complete2 = stage2;
+        c.mission_complete3 = stage3;
+        return c;
+    }
+
+    static void At(GameObject player, float z)
+    {
+        player.transform.position = new Vector3(0, 0, z);
+        Host.Run(0.1f);
+    }
+
+    [Fact]
+    public void CheckpointsSetStagesSaveUnlockAndEndTheGame()
+    {
+        var player = Player(Vector3.zero);
+        var m = Missions();
+        m.mis_complete2 = 1;
+        var first = Checkpoint(4, 1, 0, 1);
+        first.mis_complete1_1 = 1;
+        first.shlem_complete = first.mission_11 = true;
+        first.door_active = Obj("Door", false);
+        var second = Checkpoint(10, 6, 2, 0);
+        second.chip_complete = true;
+        var end = Checkpoint(16, 0, 0, 0);
+        end.finish = 1;
+        var d = end.gameObject.AddComponent<dialog_system>();
+        d.text = Scenes.Panel("EndPanel", Scenes.Canvas().transform);
+        d.text_dialog = Scenes.Text("EndText", d.text.transform, "");
+        d.message = d.messageeng = new[] { "End 0", "End 1" };
+        d.remove_dialog = false;
+        Walk(1, 1f);
+        Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { m.mis_complete1, m.mis_complete2, m.mis_complete3, m.mis_complete1_1 });
+        Assert.True(m.shlem && first.door_active.activeSelf && m.mis2.activeSelf && m.mis3.activeSelf && m.mis4.activeSelf && m.nochip_dialog.activeSelf);
+        Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { PlayerPrefs.GetInt("Mission"), PlayerPrefs.GetInt("Mission2"), PlayerPrefs.GetInt("Mission3"), PlayerPrefs.GetInt("Mission4") });
+        Assert.True(SYMETIA.Cp67Achievements.IsUnlocked("ACH_CASE_STARTED") && SYMETIA.Cp67Achievements.IsUnlocked("ACH_HELMET"));
+        Assert.False(SYMETIA.Cp67Achievements.IsUnlocked("ACH_CHIP"));
+        Walk(1, 2f);
+        Assert.Equal(new[] { 6, 2, 1 }, new[] { m.mis_complete1, m.mis_complete2, m.mis_complete3 });
+        Assert.True(m.chip && m.final.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("Mission"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Mission2"));
+        Assert.True(SYMETIA.Cp67Achievements.IsUnlocked("ACH_CHIP") && SYMETIA.Cp67Achievements.IsUnlocked("ACH_ALL_DRONES"));
+        Walk(1, 2f);
+        Assert.Equal("End 0", Text("EndText"));
+        Key(KeyCode.Return);
+        Host.Run(0.1f);
+        Assert.Equal("", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Key(KeyCode.Return);
+        Host.Run(0.1f);
+        Assert.Equal("End1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    static activator_mis_obj Shown(mission_complete m, int vetka, int from, int to, int mis_1_1 = 0)
+    {
+        var a = Wire(Obj("Activator").AddComponent<activator_mis_obj>());
+        a.missions = m.gameObject;
+        a.vetka = vetka;
+        a.mis_activator = from;
+        a.mis_deactivator = to;
+        a.mis_1_1 = mis_1_1;
+        return a;
+    }
+
+    [Fact]
+    public void MarkersStageObjectsAndDroneCountsFollowTheCounters()
+    {
+        var m = Missions();
+        var panels = Obj("DronePanels").AddComponent<dron_text_script>();
+        panels.text1 = panels.text2 = true;
+        panels.text_mis1 = Scenes.Text("Mis1Drones", panels.transform, "");
+        panels.text_mis2 = Scenes.Text("Mis2Drones", panels.transform, "");
+        var a1 = Shown(m, 1, 2, 4).object_activation;
+        var a2 = Shown(m, 2, 1, 2).object_activation;
+        var a3 = Shown(m, 3, 1, 3).object_activation;
+        var a11 = Shown(m, 1, 1, 5, 1).object_activation;
+        var lights = Wire(Obj("Base").AddComponent<mis_obj_activator>());
+        lights.missions = m.gameObject;
+        m.mis_complete2 = m.mis_complete3 = m.drons = 1;
+        Host.Step();
+        Assert.True(m.mis1.activeSelf && a2.activeSelf && m.mis9.activeSelf && m.mis9_nocomplete.activeSelf && m.mis7.activeSelf && m.noshlem_dialog.activeSelf);
+        Assert.False(a1.activeSelf || a3.activeSelf || a11.activeSelf || m.mis2.activeSelf || m.mis5.activeSelf || m.mis9_complete.activeSelf);
+        Assert.Equal("Drones collected: 1/2", Text("Mis1Drones"));
+        Assert.Equal("Drones collected: 1/4", Text("Mis2Drones"));
+        m.mis_complete1 = 2;
+        m.shlem = true;
+        Host.Step();
+        Assert.True(a1.activeSelf && a3.activeSelf && m.mis5.activeSelf && m.mis6.activeSelf && m.nochip_dialog.activeSelf);
+        Assert.False(a11.activeSelf || m.mis4.activeSelf);
+        m.mis_complete1_1 = 1;
+        m.drons = 4;
+        m.chip = true;
+        Host.Step();
+        Host.Step();
+        Assert.Equal(2, m.mis_complete2);
+        Assert.True(a11.activeSelf && m.mis4.activeSelf && m.mis10.activeSelf && m.mis10_complete.activeSelf && m.mission11_complete.activeSelf);
+        Assert.False(a2.activeSelf || m.mis9_complete.activeSelf || m.mis9_nocomplete.activeSelf);
+        m.mis_complete1 = 5;
+        Host.Step();
+        Assert.True(lights.svet1.activeSelf && m.mis11.activeSelf && m.mis12.activeSelf && m.tramplin.activeSelf);
+        Assert.False(a1.activeSelf || lights.svet2.activeSelf);
+        m.mis_complete1 = 6;
+        Host.Step();
+        Assert.True(lights.svet1.activeSelf && m.final.activeSelf);
+        Assert.False(a11.activeSelf || m.mis12_2.activeSelf);
+        lights.sirena = true;
+        Host.Step();
+        Assert.True(lights.svet2.activeSelf);
+        Assert.False(lights.svet1.activeSelf);
+    }
+
+    [Fact]
+    public void MissionTriggersAnswerThePlayer()
+    {
+        var player = Player(new Vector3(0, 0, -10));
+        var grille = Wire(Zone<mission_detective>("Grille", new Vector3(0, 1, 4)));
+        grille.mission_number = grille.submission_number = 1;
+        var vent = Wire(Zone<mission_detective>("Vent", new Vector3(0, 1, 10)));
+        vent.mission_number = 1;
+        vent.submission_number = 2;
+        var d = vent.gameObject.AddComponent<dialog_system>();
+        d.text = Scenes.Panel("VentPanel", Scenes.Canvas().transform);
+        d.text_dialog = Scenes.Text("VentText", d.text.transform, "");
+        d.message = d.messageeng = new[] { "Vent 0", "Vent 1" };
+        var local = Wire(Zone<local_mission>("Local", new Vector3(0, 1, 16)));
+        var desc = Wire(Zone<mis_desc>("Desc", new Vector3(0, 1, 22)));
+        desc.text = Scenes.Text("DescText", desc.Text_obj.transform, "");
+        desc.message = "Найти чип";
+        desc.message_eng = "Find the chip";
+        var siren = Wire(Zone<mis_obj_activator>("SirenSwitch", new Vector3(0, 1, 28)));
+        siren.activator = true;
+        siren.missions = Missions().gameObject;
+        var warbase = Wire(Obj("Warbase").AddComponent<mis_obj_activator>());
+        warbase.missions = siren.missions;
+        siren.warbase = warbase.gameObject;
+        Host.Step();
+        Assert.False(grille.reshetka.activeSelf);
+        Assert.True(grille.otverka_obj.activeSelf && grille.reshetka_obj.activeSelf);
+        At(player, 3.5f);
+        Assert.True(grille.reshetka.activeSelf);
+        Assert.False(grille.otverka_obj.activeSelf);
+        At(player, 9.5f);
+        Assert.False(grille.gameObject.activeSelf);
+        Assert.True(vent.reshetka_obj.activeSelf);
+        Key(KeyCode.Return);
+        Host.Run(0.1f);
+        Assert.False(vent.reshetka_obj.activeSelf);
+        local.dialog1.SetActive(true);
+        local.dialog2.SetActive(false);
+        At(player, 15.5f);
+        Assert.False(local.dialog1.activeSelf);
+        Assert.True(local.dialog2.activeSelf);
+        desc.Text_obj.SetActive(false);
+        At(player, 21.5f);
+        Assert.True(desc.Text_obj.activeSelf);
+        Assert.Equal("Find the chip", Text("DescText"));
+        At(player, 25f);
+        Assert.False(desc.Text_obj.activeSelf);
+        At(player, 27.5f);
+        Assert.True(warbase.sirena);
+        Assert.False(siren.sirena);
+    }
+
+    static void Game()
+    {
+        var player = Player(Vector3.zero);
+        var m = Missions();
+        var l = Wire(Obj("Load").AddComponent<load_deactiv>());
+        l.player = player;
+        l.camera_start = Distance(player, new Vector3(0, 1, 50)).gameObject;
+        l.target.transform.position = new Vector3(5, 0, -5);
+        for (int i = 1; i <= 6; i++) typeof(load_deactiv).GetField("car" + i).SetValue(l, new Vector3(i * 10, 0, 30));
+        Checkpoint(4, 2, 1, 0);
+    }
+
+    [Fact]
+    public void SavedGameResumesThroughMenuLoadingAndLoadDeactiv()
+    {
+        Host.AddScene("NewController", Game);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("NewController");
+        Host.Step();
+        var l = Find<load_deactiv>("Load");
+        Assert.True(l.deactiv1.activeSelf && l.dialog1.activeSelf);
+        Assert.Equal(Vector3.zero, l.car3_obj.transform.position);
+        PlayerPrefs.SetInt("Drons", 3);
+        Walk(1, 1f);
+        Assert.Equal(2, PlayerPrefs.GetInt("Mission"));
+        UnityEngine.SceneManagement.SceneManager.LoadScene("menu");
+        Host.Step();
+        Click("onClickPlay1");
+        Host.Run(1.1f);
+        Assert.Equal("NewController", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        var m = Find<mission_complete>("Missions");
+        l = Find<load_deactiv>("Load");
+        Assert.Equal(new[] { 2, 1, 3 }, new[] { m.mis_complete1, m.mis_complete2, m.drons });
+        Assert.False(l.deactiv1.activeSelf || l.deactiv4.activeSelf || l.dialog1.activeSelf || l.camera_start.GetComponent<target_mission>().active_rasst);
+        Assert.Equal(new Vector3(30, 0, 30), l.car3_obj.transform.position);
+        Assert.Equal(new Vector3(5, 0, -5), l.player.transform.position);
+    }
+
+    static reload_scene Fail(int mission, float z, mission_complete m)
+    {
+        var r = Wire(Zone<reload_scene>("Fail" + mission, new Vector3(0, 1, z)));
+        r.mission_number = mission;
+        r.player = Go("Player");
+        r.teleport_mission.transform.position = new Vector3(0, 0, -20);
+        Wire(r.warbase.AddComponent<mis_obj_activator>()).missions = m.gameObject;
+        for (int i = 1; i <= 6; i++) typeof(reload_scene).GetField("car" + i).SetValue(r, new Vector3(i * 10, 0, 30));
+        return r;
+    }
+
+    [Fact]
+    public void FailedMissionsSendThePlayerBackAndRestoreState()
+    {
+        var player = Player(new Vector3(0, 0, -10));
+        var m = Missions();
+        m.chip = true;
+        var r11 = Fail(11, 4, m);
+        var d = r11.gameObject.AddComponent<dialog_system>();
+        d.text = Scenes.Panel("FailPanel", Scenes.Canvas().transform);
+        d.text_dialog = Scenes.Text("FailText", d.text.transform, "");
+        d.message = d.messageeng = new[] { "Caught" };
+        d.remove_dialog = false;
+        var r12 = Fail(12, 10, m);
+        r12.warbase.GetComponent<mis_obj_activator>().sirena = true;
+        Host.Step();
+        At(player, 3.5f);
+        Assert.True(r11.door_noactive.activeSelf);
+        Assert.Equal(3.5f, player.transform.position.z);
+        Key(KeyCode.Return);
+        Host.Run(0.1f);
+        Assert.Equal(new Vector3(0, 0, -20), player.transform.position);
+        Assert.True(dialog_restart.restart && r11.text_mission11.activeSelf);
+        Assert.Equal(0, d.numberDialog);
+        Host.Run(4.5f);
+        Assert.True(m.chip && r11.text_mission11.activeSelf);
+        Host.Run(0.5f);
+        Assert.False(dialog_restart.restart || m.chip || r11.door_noactive.activeSelf || r11.text_mission11.activeSelf);
+        Assert.Equal(new Vector3(60, 0, 30), r11.car6_obj.transform.position);
+        At(player, 9.5f);
+        Assert.Equal(new Vector3(0, 0, -20), player.transform.position);
+        m.mis_complete1 = 6;
+        Host.Step();
+        Assert.True(dialog_restart.restart && r12.text_mission12.activeSelf && r12.mis12_2.activeSelf);
+        Assert.Equal(5, m.mis_complete1);
+        Assert.False(r12.warbase.GetComponent<mis_obj_activator>().sirena);
+        Host.Run(5f);
+        Assert.False(dialog_restart.restart || r12.text_mission12.activeSelf);
+        Assert.Equal(90f, r12.car4_obj.transform.eulerAngles.y, 3);
+        Assert.Equal(90f, r12.car5_obj.transform.eulerAngles.y, 3);
+    }
+
+    [Fact]
+    public void HomeLockerTeleportsThePlayerHomeAndPutsTheCarsBack()
+    {
+        Host.Boot("NewController");
+        var player = Go("Player");
+        var tp = Find<teleport_to_home>("HomeLocker");
+        var car = Go("Car4");
+        var start = car.transform.position;
+        Host.Step();
+        Assert.False(tp.text.activeSelf);
+        car.transform.position = new Vector3(100, 0, 100);
+        player.transform.position = new Vector3(8, 0, 5);
+        Walk(1, 0.6f);
+        Assert.InRange(player.transform.position.z, -10f, -9.5f);
+        Assert.True(tp.text.activeSelf);
+        Assert.NotEqual(start, car.transform.position);
+        Host.Run(1.1f);
+        Assert.False(tp.text.activeSelf);
+        Assert.Equal(start, car.transform.position);
+        Assert.Equal(90f, car.transform.eulerAngles.y, 3);
+        car.transform.position = new Vector3(100, 0, 100);
+        tp.poscar = true;
+        Host.Run(0.05f);
+        Assert.Equal(start, car.transform.position);
+        Assert.False(tp.poscar);
+    }
 }
