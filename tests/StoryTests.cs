@@ -1,6 +1,7 @@
 using EvolveGames;
-using TMPro;
+using SYMETIA;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StoryTests : GameTest
@@ -12,14 +13,14 @@ public class StoryTests : GameTest
         return g;
     }
 
-    static T Zone<T>(string name, Vector3 position, float size = 2f) where T : Component
+    static T Zone<T>(string name, Vector3 position) where T : Component
     {
         var g = new GameObject(name);
         g.transform.position = position;
         var box = g.AddComponent<BoxCollider>();
         box.isTrigger = true;
-        box.size = Vector3.one * size;
-        return g.AddComponent<T>();
+        box.size = Vector3.one * 2f;
+        return g.GetComponent<T>() ?? g.AddComponent<T>();
     }
 
     static T Wire<T>(T c) where T : Component
@@ -57,6 +58,8 @@ public class StoryTests : GameTest
         return t;
     }
 
+    static string ActiveScene => SceneManager.GetActiveScene().name;
+
     static void Walk(float axis, float seconds)
     {
         Host.SetAxis("Vertical", axis);
@@ -65,14 +68,12 @@ public class StoryTests : GameTest
         Host.Step();
     }
 
-    static dialog_system Dialog(Vector3 position, params string[] lines)
+    static dialog_system Dialog(Component on, params string[] lines)
     {
-        var canvas = Scenes.Canvas().transform;
-        var d = Zone<dialog_system>("Dialog", position);
-        d.text = Scenes.Panel("DialogPanel", canvas);
-        d.text_dialog = Scenes.Text("DialogText", d.text.transform, "");
-        d.message = lines;
-        d.messageeng = lines;
+        var d = on.gameObject.AddComponent<dialog_system>();
+        d.text = Scenes.Panel(on.name + "Panel", Scenes.Canvas().transform);
+        d.text_dialog = Scenes.Text(on.name + "Text", d.text.transform, "");
+        d.message = d.messageeng = lines;
         d.text.SetActive(false);
         return d;
     }
@@ -82,7 +83,7 @@ public class StoryTests : GameTest
     {
         Scenes.Ground();
         Scenes.Player(Vector3.zero);
-        var d = Dialog(new Vector3(0, 1, 4), "Line 0", "Line 1", "Line 2");
+        var d = Dialog(Zone<Transform>("Dialog", new Vector3(0, 1, 4)), "Line 0", "Line 1", "Line 2");
         Host.Step();
         Assert.False(d.text.activeSelf);
         Walk(1, 1f);
@@ -267,7 +268,7 @@ public class StoryTests : GameTest
     {
         Player(Vector3.zero);
         var m = Missions();
-        var d = Dialog(new Vector3(0, 1, 4), "Drone");
+        var d = Dialog(Zone<Transform>("Dialog", new Vector3(0, 1, 4)), "Drone");
         d.dron = true;
         d.remove_dialog = false;
         Walk(1, 1f);
@@ -400,7 +401,7 @@ public class StoryTests : GameTest
         Assert.False(w.gameObject.activeSelf);
 
         Player(Vector3.zero);
-        var d = Dialog(new Vector3(0, 1, 4), "Line 0", "Line 1");
+        var d = Dialog(Zone<Transform>("Dialog", new Vector3(0, 1, 4)), "Line 0", "Line 1");
         Walk(1, 1f);
         dialog_restart.restart = true;
         Key(KeyCode.Return);
@@ -441,31 +442,27 @@ public class StoryTests : GameTest
         second.chip_complete = true;
         var end = Checkpoint(16, 0, 0, 0);
         end.finish = 1;
-        var d = end.gameObject.AddComponent<dialog_system>();
-        d.text = Scenes.Panel("EndPanel", Scenes.Canvas().transform);
-        d.text_dialog = Scenes.Text("EndText", d.text.transform, "");
-        d.message = d.messageeng = new[] { "End 0", "End 1" };
-        d.remove_dialog = false;
+        Dialog(end, "End 0", "End 1").remove_dialog = false;
         Walk(1, 1f);
         Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { m.mis_complete1, m.mis_complete2, m.mis_complete3, m.mis_complete1_1 });
         Assert.True(m.shlem && first.door_active.activeSelf && m.mis2.activeSelf && m.mis3.activeSelf && m.mis4.activeSelf && m.nochip_dialog.activeSelf);
         Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { PlayerPrefs.GetInt("Mission"), PlayerPrefs.GetInt("Mission2"), PlayerPrefs.GetInt("Mission3"), PlayerPrefs.GetInt("Mission4") });
-        Assert.True(SYMETIA.Cp67Achievements.IsUnlocked("ACH_CASE_STARTED") && SYMETIA.Cp67Achievements.IsUnlocked("ACH_HELMET"));
-        Assert.False(SYMETIA.Cp67Achievements.IsUnlocked("ACH_CHIP"));
+        Assert.True(Cp67Achievements.IsUnlocked("ACH_CASE_STARTED") && Cp67Achievements.IsUnlocked("ACH_HELMET"));
+        Assert.False(Cp67Achievements.IsUnlocked("ACH_CHIP"));
         Walk(1, 2f);
         Assert.Equal(new[] { 6, 2, 1 }, new[] { m.mis_complete1, m.mis_complete2, m.mis_complete3 });
         Assert.True(m.chip && m.final.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("Mission"));
         Assert.Equal(1, PlayerPrefs.GetInt("Mission2"));
-        Assert.True(SYMETIA.Cp67Achievements.IsUnlocked("ACH_CHIP") && SYMETIA.Cp67Achievements.IsUnlocked("ACH_ALL_DRONES"));
+        Assert.True(Cp67Achievements.IsUnlocked("ACH_CHIP") && Cp67Achievements.IsUnlocked("ACH_ALL_DRONES"));
         Walk(1, 2f);
-        Assert.Equal("End 0", Text("EndText"));
+        Assert.Equal("End 0", Text("Checkpoint16Text"));
         Key(KeyCode.Return);
         Host.Run(0.1f);
-        Assert.Equal("", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("", ActiveScene);
         Key(KeyCode.Return);
         Host.Run(0.1f);
-        Assert.Equal("End1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("End1", ActiveScene);
     }
 
     static activator_mis_obj Shown(mission_complete m, int vetka, int from, int to, int mis_1_1 = 0)
@@ -535,10 +532,7 @@ public class StoryTests : GameTest
         var vent = Wire(Zone<mission_detective>("Vent", new Vector3(0, 1, 10)));
         vent.mission_number = 1;
         vent.submission_number = 2;
-        var d = vent.gameObject.AddComponent<dialog_system>();
-        d.text = Scenes.Panel("VentPanel", Scenes.Canvas().transform);
-        d.text_dialog = Scenes.Text("VentText", d.text.transform, "");
-        d.message = d.messageeng = new[] { "Vent 0", "Vent 1" };
+        Dialog(vent, "Vent 0", "Vent 1");
         var local = Wire(Zone<local_mission>("Local", new Vector3(0, 1, 16)));
         var desc = Wire(Zone<mis_desc>("Desc", new Vector3(0, 1, 22)));
         desc.text = Scenes.Text("DescText", desc.Text_obj.transform, "");
@@ -594,7 +588,7 @@ public class StoryTests : GameTest
     public void SavedGameResumesThroughMenuLoadingAndLoadDeactiv()
     {
         Host.AddScene("NewController", Game);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("NewController");
+        SceneManager.LoadScene("NewController");
         Host.Step();
         var l = Find<load_deactiv>("Load");
         Assert.True(l.deactiv1.activeSelf && l.dialog1.activeSelf);
@@ -602,11 +596,11 @@ public class StoryTests : GameTest
         PlayerPrefs.SetInt("Drons", 3);
         Walk(1, 1f);
         Assert.Equal(2, PlayerPrefs.GetInt("Mission"));
-        UnityEngine.SceneManagement.SceneManager.LoadScene("menu");
+        SceneManager.LoadScene("menu");
         Host.Step();
         Click("onClickPlay1");
         Host.Run(1.1f);
-        Assert.Equal("NewController", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("NewController", ActiveScene);
         var m = Find<mission_complete>("Missions");
         l = Find<load_deactiv>("Load");
         Assert.Equal(new[] { 2, 1, 3 }, new[] { m.mis_complete1, m.mis_complete2, m.drons });
@@ -633,10 +627,7 @@ public class StoryTests : GameTest
         var m = Missions();
         m.chip = true;
         var r11 = Fail(11, 4, m);
-        var d = r11.gameObject.AddComponent<dialog_system>();
-        d.text = Scenes.Panel("FailPanel", Scenes.Canvas().transform);
-        d.text_dialog = Scenes.Text("FailText", d.text.transform, "");
-        d.message = d.messageeng = new[] { "Caught" };
+        var d = Dialog(r11, "Caught");
         d.remove_dialog = false;
         var r12 = Fail(12, 10, m);
         r12.warbase.GetComponent<mis_obj_activator>().sirena = true;
