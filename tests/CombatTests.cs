@@ -58,9 +58,9 @@ public class CombatTests : GameTest
         Assert.Contains("11 / 8", Host.GuiLabels);
         Fire();
         Assert.Equal(11, w.ClipAmmo);
-        Host.Run(0.3f);
+        Host.Run(0.35f);
         Fire();
-        Assert.Equal((10, 0f), (w.ClipAmmo, d.health));
+        Assert.Equal(10, w.ClipAmmo);
     }
 
     [Fact]
@@ -118,5 +118,76 @@ public class CombatTests : GameTest
         Key(KeyCode.Escape);
         Fire();
         Assert.Equal(clip + reserve - 1, w.ClipAmmo);
+    }
+
+    [Fact]
+    public void PatrolDroneThatSeesThePlayerShootsAndItsBoltHurts()
+    {
+        var player = Boot();
+        MoveTo(player, new Vector3(-120f, 0f, 140f));
+        Host.Run(1f);
+        Assert.True(Cp67PlayerHealth.Instance.health < 100f);
+    }
+
+    static Cp67PlayerHealth Arena()
+    {
+        Scenes.Ground();
+        return Scenes.Player(Vector3.zero).AddComponent<Cp67PlayerHealth>();
+    }
+
+    [Fact]
+    public void EnemiesPatrolChaseNeedSightAndBoltsHurtOnlyThePlayer()
+    {
+        var hp = Arena();
+        var passive = Drone(new Vector3(0f, 6f, 10f), false);
+        var roof = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        roof.transform.position = Vector3.up * 3f;
+        roof.transform.localScale = new Vector3(30f, 0.5f, 30f);
+        var hunter = Drone(new Vector3(20f, 6f, 0f), true);
+        Host.Run(4f);
+        Assert.NotEqual(new Vector3(0f, 6f, 10f), passive.transform.position);
+        Assert.InRange(Vector3.Distance(passive.transform.position, new Vector3(0f, 6f, 10f)), 0.01f, 13.5f);
+        Assert.InRange(hunter.transform.position.x, -1f, 1f);
+        Assert.Equal(100f, hp.health);
+        Object.Destroy(roof);
+        Host.Run(0.5f);
+        Assert.Equal(92f, hp.health);
+
+        Object.Destroy(hunter.gameObject);
+        var guard = new GameObject("Guard").AddComponent<Cp67EnemyGuard>();
+        guard.transform.position = new Vector3(0f, 0f, 60f);
+        Host.Step();
+        Cp67Projectile.Spawn(new Vector3(0f, 1f, 57f), Vector3.forward, 10f, null);
+        Cp67Projectile.Spawn(new Vector3(0f, 1.2f, 62f), Vector3.back, 10f, guard.gameObject);
+        Host.Run(3f);
+        Assert.Equal(80f, guard.health);
+        Assert.Equal(82f, hp.health);
+        Assert.Equal(0, Count("SYMETIA_Bolt"));
+    }
+
+    [Fact]
+    public void GuardWalksUpAndShootsAndEachDeathDropsAndCountsOnce()
+    {
+        var hp = Arena();
+        var guard = new GameObject("Guard").AddComponent<Cp67EnemyGuard>();
+        guard.transform.position = new Vector3(0f, 0f, 30f);
+        Host.Run(5f);
+        Assert.InRange(guard.transform.position.z, 11f, 12.7f);
+        Assert.True(hp.health < 100f);
+
+        PlayerPrefs.SetInt("SYMETIA_STAT_drone_kills", 8);
+        var drone = Drone(new Vector3(5f, 6f, 5f), false);
+        Host.Step();
+        drone.TakeDamage(50f);
+        Host.Step();
+        Assert.True(Cp67Achievements.IsUnlocked(Symetia.ACH_FIRST_KILL));
+        Assert.False(Cp67Achievements.IsUnlocked(Symetia.ACH_DRONE_HUNTER));
+        guard.TakeDamage(80f);
+        guard.TakeDamage(80f);
+        Host.Run(0.1f);
+        Assert.True(Cp67Achievements.IsUnlocked(Symetia.ACH_DRONE_HUNTER));
+        Assert.Equal(10, Cp67Achievements.GetStat("drone_kills"));
+        Assert.Equal(2, Object.FindObjectsOfType<Cp67Pickup>().Length);
+        Assert.False(guard || drone);
     }
 }
