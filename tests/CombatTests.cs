@@ -35,7 +35,7 @@ public class CombatTests : GameTest
     static void MoveTo(GameObject player, Vector3 pos)
     {
         player.transform.position = pos;
-        Host.Step();
+        Host.Run(0.1f);
     }
 
     static bool Shows(string text) => Host.GuiLabels.Any(l => l.Contains(text));
@@ -189,5 +189,100 @@ public class CombatTests : GameTest
         Assert.Equal(10, Cp67Achievements.GetStat("drone_kills"));
         Assert.Equal(2, Object.FindObjectsOfType<Cp67Pickup>().Length);
         Assert.False(guard || drone);
+    }
+
+    static GameObject Reboot()
+    {
+        Host.Reset();
+        Scenes.RegisterAll();
+        return Boot();
+    }
+
+    static Cp67Pickup Pickup(Cp67Pickup.Kind kind) => Object.FindObjectsOfType<Cp67Pickup>().First(p => p.kind == kind);
+
+    [Fact]
+    public void PatrolDronesDownGiveTheRifleOnce()
+    {
+        var player = Boot();
+        var drones = Object.FindObjectsOfType<Cp67EnemyDrone>();
+        var patrol = drones.Where(d => d.aggressive).ToArray();
+        Assert.Equal((14, 6), (drones.Length, patrol.Length));
+        Assert.Equal((1, 7, 5), (Count("SYMETIA_Pickup_Pistol"), Count("SYMETIA_Pickup_Semki"), Count("SYMETIA_Pickup_Lore")));
+        drones.First(d => !d.aggressive).TakeDamage(30f);
+        for (int i = 0; i < 6; i++)
+        {
+            patrol[i].TakeDamage(50f);
+            Host.Step();
+            if (i is 1 or 2) Assert.Equal(i == 2, Shows("3 patrol drones left"));
+        }
+        Cp67SideMissions.Instance.OnEnemyKilled(patrol[5]);
+        Assert.Equal(1, Count("SYMETIA_Pickup_Rifle"));
+        MoveTo(player, Pickup(Cp67Pickup.Kind.Rifle).transform.position);
+        Host.Step();
+        Key(KeyCode.Alpha2);
+        Assert.Equal(30, player.GetComponent<Cp67Weapons>().ClipAmmo);
+        Reboot();
+        Assert.Equal(8, Object.FindObjectsOfType<Cp67EnemyDrone>().Length);
+    }
+
+    [Fact]
+    public void SideMissionsSkipWhatWasCollected()
+    {
+        PlayerPrefs.SetInt("SYMETIA_SEMKI_MASK", 64);
+        var player = Boot();
+        Assert.Equal(6, Count("SYMETIA_Pickup_Semki"));
+        foreach (var kind in new[] { Cp67Pickup.Kind.Pistol, Cp67Pickup.Kind.Semki, Cp67Pickup.Kind.Lore })
+            MoveTo(player, Pickup(kind).transform.position);
+        Host.Step();
+        Assert.Equal(65, PlayerPrefs.GetInt("SYMETIA_SEMKI_MASK"));
+        Reboot();
+        Assert.Equal((0, 5, 4), (Count("SYMETIA_Pickup_Pistol"), Count("SYMETIA_Pickup_Semki"), Count("SYMETIA_Pickup_Lore")));
+    }
+
+    [Fact]
+    public void RaceRingsInOrderWithin67Seconds()
+    {
+        var player = Boot();
+        new GameObject("Road").AddComponent<PathCreator>().path = new VertexPath(new[] { new Vector3(0f, 0f, 100f), new Vector3(450f, 0f, 100f) }, false);
+        new GameObject("Lane").AddComponent<PathCreator>().path = new VertexPath(new[] { new Vector3(0f, 0f, 60f), new Vector3(50f, 0f, 60f) }, false);
+        var start = Go("SYMETIA_Beacon").transform.position;
+        MoveTo(player, start);
+        Assert.Equal((1, 0), (Count("SYMETIA_RaceRing_1"), Count("SYMETIA_RaceRing_2")));
+        MoveTo(player, new Vector3(100f, 0f, 100f));
+        Cp67SideMissions.Instance.OnCheckpoint(1);
+        Assert.Equal((1, 0), (Count("SYMETIA_RaceRing_1"), Count("SYMETIA_RaceRing_2")));
+        Host.Run(68f, 0.1f);
+        Assert.True(Shows("Time's up!"));
+        Assert.Equal(0, Count("SYMETIA_RaceRing_1"));
+        MoveTo(player, start);
+        for (int i = 1; i <= 8; i++)
+            MoveTo(player, new Vector3(50f * i, 0f, 100f));
+        Assert.True(Shows("Race complete!"));
+        Assert.True(Cp67Achievements.IsUnlocked(Symetia.ACH_RACE));
+        Assert.Equal(0, Count("SYMETIA_Beacon"));
+    }
+
+    [Fact]
+    public void ColleaguesWalkAndTalk()
+    {
+        var player = Boot();
+        var colleagues = Object.FindObjectsOfType<Cp67TalkableNpc>();
+        Assert.Equal(3, colleagues.Length);
+        Assert.All(colleagues, c => Assert.Equal("SYMETIA_Systems", c.transform.parent.name));
+        var npc = colleagues.First(c => c.name == "SYMETIA_Colleague_0");
+        var walker = npc.GetComponent<Cp67AmbientWalker>();
+        var was = npc.transform.position;
+        Host.Run(1f);
+        Assert.NotEqual(was, npc.transform.position);
+        MoveTo(player, npc.transform.position + Vector3.right);
+        Assert.True(Shows("Enter — talk"));
+        Key(KeyCode.Return);
+        Assert.True(Shows("Colleague: Marcus, up all night again?"));
+        Assert.False(walker.enabled);
+        Key(KeyCode.Return);
+        Assert.True(Shows("Real coffee in City 67"));
+        Key(KeyCode.Return);
+        Assert.True(walker.enabled);
+        Assert.False(Cp67Hud.DialogActive);
     }
 }

@@ -15,6 +15,7 @@ namespace SYMETIA
         Transform _player;
         Cp67AmbientWalker _walker;
         float _resumeWalkAt;
+        int _talkEndFrame = -1;
 
         void Start()
         {
@@ -34,7 +35,8 @@ namespace SYMETIA
             if (d < 2.8f && !Cp67Hud.DialogActive)
             {
                 Cp67Hud.Prompt(Symetia.T("Enter — поговорить", "Enter — talk"));
-                if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
+                // The Enter that closed the dialog this frame does not start it again.
+                if ((Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) && Time.frameCount != _talkEndFrame)
                 {
                     if (_walker != null) _walker.enabled = false;
                     // Fallback resume time in case the dialog callback never re-enables the
@@ -52,6 +54,7 @@ namespace SYMETIA
                     Cp67Hud.ShowDialog(lines.ToArray(), () =>
                     {
                         if (_walker != null) _walker.enabled = true;
+                        _talkEndFrame = Time.frameCount;
                     });
                 }
             }
