@@ -285,4 +285,78 @@ public class CombatTests : GameTest
         Assert.True(walker.enabled);
         Assert.False(Cp67Hud.DialogActive);
     }
+
+    [Fact]
+    public void CityEventsComeWhenTheirTimersDo()
+    {
+        Random.InitState(67);
+        Arena();
+        new GameObject("Hud").AddComponent<Cp67Hud>();
+        new GameObject("CityLife").AddComponent<Cp67CityLife>();
+        for (int i = 0; i < 2; i++)
+            new GameObject("Car").AddComponent<Cp67TrafficCar>().transform.position = new Vector3(10f * i, 0f, 20f);
+        new GameObject("Ped").AddComponent<Cp67TrafficPed>().transform.position = new Vector3(5f, 0f, 10f);
+        var first = new System.Collections.Generic.Dictionary<string, float>();
+        while (Time.time < 320f)
+        {
+            Host.Step(0.25f);
+            foreach (var e in new[] { "SYMETIA_PoliceLight", "SYMETIA_ScanDrone", "SYMETIA_Hazard" })
+                if (Count(e) > 0 && !first.ContainsKey(e)) first[e] = Time.time;
+        }
+        Assert.Equal(3, first.Count);
+        Assert.InRange(first.Values.Min(), 35f, 70f);
+    }
+
+    [Fact]
+    public void TalkFollowsLanguageAndDistanceAndTheWalkerResumes()
+    {
+        langue_setting.langue = 0;
+        var player = Arena().gameObject;
+        new GameObject("Hud").AddComponent<Cp67Hud>();
+        var npc = new GameObject("Npc");
+        npc.transform.position = new Vector3(0f, 0f, 5f);
+        var walker = npc.AddComponent<Cp67AmbientWalker>();
+        walker.wanderRadius = 0.5f;
+        var talk = npc.AddComponent<Cp67TalkableNpc>();
+        talk.linesRu = new[] { "Привет" };
+        talk.linesEn = new[] { "Hi" };
+        Key(KeyCode.Return);
+        Assert.False(Shows("Enter — поговорить") || Cp67Hud.DialogActive);
+        MoveTo(player, new Vector3(0f, 0f, 3.5f));
+        Assert.True(Shows("Enter — поговорить"));
+        Key(KeyCode.Return);
+        Assert.True(Shows("Привет"));
+        Assert.False(walker.enabled);
+        Assert.True(npc.transform.forward.z < -0.99f);
+        Cp67Hud.ShowDialog(new[] { "Other" });
+        Host.Step();
+        Key(KeyCode.Return);
+        Host.Run(20f);
+        Assert.False(walker.enabled);
+        Host.Run(11f);
+        Assert.True(walker.enabled);
+    }
+
+    [Fact]
+    public void WalkerWandersWithinItsRadiusOnTheGround()
+    {
+        Scenes.Ground();
+        var step = new GameObject("Step").AddComponent<BoxCollider>();
+        step.center = new Vector3(5f, 0.25f, 0f);
+        step.size = new Vector3(10f, 0.5f, 20f);
+        var walker = new GameObject("Walker").AddComponent<Cp67AmbientWalker>();
+        walker.transform.position = new Vector3(-0.2f, 1f, 0f);
+        walker.wanderRadius = 5f;
+        var heights = new System.Collections.Generic.HashSet<float>();
+        float far = 0f;
+        for (int i = 0; i < 1200; i++)
+        {
+            Host.Step(0.05f);
+            var p = walker.transform.position;
+            heights.Add(p.y);
+            far = Mathf.Max(far, new Vector2(p.x + 0.2f, p.z).magnitude);
+        }
+        Assert.Equal(new[] { 0f, 0.5f }, heights.OrderBy(h => h));
+        Assert.InRange(far, 2f, 5.1f);
+    }
 }

@@ -15,7 +15,7 @@ namespace SYMETIA
         Transform _player;
         Cp67AmbientWalker _walker;
         float _resumeWalkAt;
-        int _talkEndFrame = -1;
+        bool _dialogWasActive;
 
         void Start()
         {
@@ -26,6 +26,9 @@ namespace SYMETIA
 
         void Update()
         {
+            // The Enter that closed a dialog this frame does not start a talk again.
+            bool dialogJustClosed = _dialogWasActive && !Cp67Hud.DialogActive;
+            _dialogWasActive = Cp67Hud.DialogActive;
             // Skips proximity and prompts while the player object is inactive.
             if (_player == null || !_player.gameObject.activeInHierarchy)
                 return;
@@ -35,8 +38,7 @@ namespace SYMETIA
             if (d < 2.8f && !Cp67Hud.DialogActive)
             {
                 Cp67Hud.Prompt(Symetia.T("Enter — поговорить", "Enter — talk"));
-                // The Enter that closed the dialog this frame does not start it again.
-                if ((Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) && Time.frameCount != _talkEndFrame)
+                if ((Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) && !dialogJustClosed)
                 {
                     if (_walker != null) _walker.enabled = false;
                     // Fallback resume time in case the dialog callback never re-enables the
@@ -54,7 +56,6 @@ namespace SYMETIA
                     Cp67Hud.ShowDialog(lines.ToArray(), () =>
                     {
                         if (_walker != null) _walker.enabled = true;
-                        _talkEndFrame = Time.frameCount;
                     });
                 }
             }
