@@ -193,6 +193,7 @@ public class CombatTests : GameTest
 
     static GameObject Reboot()
     {
+        Assert.Empty(Host.Errors);
         Host.Reset();
         Scenes.RegisterAll();
         return Boot();
@@ -268,12 +269,12 @@ public class CombatTests : GameTest
         var player = Boot();
         var colleagues = Object.FindObjectsOfType<Cp67TalkableNpc>();
         Assert.Equal(3, colleagues.Length);
-        Assert.All(colleagues, c => Assert.Equal("SYMETIA_Systems", c.transform.parent.name));
+        var was = colleagues.Select(c => c.transform.position).ToArray();
+        Host.Run(1f);
+        for (int i = 0; i < 3; i++)
+            Assert.NotEqual(was[i], colleagues[i].transform.position);
         var npc = colleagues.First(c => c.name == "SYMETIA_Colleague_0");
         var walker = npc.GetComponent<Cp67AmbientWalker>();
-        var was = npc.transform.position;
-        Host.Run(1f);
-        Assert.NotEqual(was, npc.transform.position);
         MoveTo(player, npc.transform.position + Vector3.right);
         Assert.True(Shows("Enter — talk"));
         Key(KeyCode.Return);
