@@ -1,0 +1,91 @@
+using System.Linq;
+using SYMETIA;
+using UnityEngine;
+using Xunit;
+
+public class VehicleTests : GameTest
+{
+    static GameObject BootGame()
+    {
+        Host.Boot("NewController");
+        Host.Step();
+        return GameObject.FindWithTag("Player");
+    }
+
+    static bool Shown(string text) => Host.GuiLabels.Any(l => l.Contains(text));
+
+    static bool Unlocked(string id) => Cp67Achievements.IsUnlocked(id);
+
+    static Cp67CarController Car(Vector3 at)
+    {
+        var car = new GameObject("Car");
+        car.transform.position = at;
+        car.AddComponent<Rigidbody>().useGravity = false;
+        foreach (var p in new[] { new Vector3(-0.8f, 0.3f, 1.3f), new Vector3(0.8f, 0.3f, 1.3f), new Vector3(-0.8f, 0.3f, -1.3f), new Vector3(0.8f, 0.3f, -1.3f) })
+        {
+            var w = new GameObject("WheelCol");
+            w.transform.SetParent(car.transform, false);
+            w.transform.localPosition = p;
+            w.AddComponent<WheelCollider>().radius = 0.3f;
+            var mesh = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
+            mesh.name = "wheel";
+            Object.Destroy(mesh.GetComponent<Collider>());
+            mesh.transform.SetParent(car.transform, false);
+            mesh.transform.localPosition = p;
+        }
+        new GameObject("Headlight", typeof(Light)).transform.SetParent(car.transform, false);
+        return car.AddComponent<Cp67CarController>();
+    }
+
+    [Fact]
+    public void CarEntersDrivesHonksAndExits()
+    {
+        var player = BootGame();
+        var car = Car(new Vector3(3f, 0f, 0f));
+        var rb = car.GetComponent<Rigidbody>();
+        var wheels = car.GetComponentsInChildren<WheelCollider>();
+        Host.Step();
+        Assert.True(Shown("E — enter the cyber-zhiguli"));
+        Key(KeyCode.E);
+        Assert.True(car.IsDriving);
+        Assert.False(player.activeSelf);
+        Assert.True(Go("CarCamera").activeSelf);
+        Assert.True(Unlocked("ACH_ZHIGULI"));
+        Assert.True(Shown("Cyber-zhiguli: W/S"));
+
+        Host.SetAxis("Vertical", 1f);
+        Host.SetAxis("Horizontal", 1f);
+        Host.Run(0.1f);
+        Assert.All(wheels, w => Assert.Equal(1400f, w.motorTorque));
+        Assert.Equal(new[] { 28f, 28f, 0f, 0f }, wheels.Select(w => w.steerAngle));
+        Host.Press(KeyCode.Space);
+        Host.Run(0.1f);
+        Assert.Equal(new[] { 0f, 0f, 4000f, 4000f }, wheels.Select(w => w.brakeTorque));
+        Host.Release(KeyCode.Space);
+        rb.velocity = car.transform.forward * 10f;
+        Host.SetAxis("Vertical", -1f);
+        Host.Step();
+        Assert.All(wheels, w => Assert.Equal(3200f, w.brakeTorque));
+        Host.SetAxis("Vertical", 0f);
+        Host.SetAxis("Horizontal", 0f);
+
+        for (int i = 0; i < 66; i++) Key(KeyCode.G);
+        Assert.False(Unlocked("ACH_HORN_67"));
+        Key(KeyCode.G);
+        Assert.True(Unlocked("ACH_HORN_67"));
+        var light = car.GetComponentInChildren<Light>();
+        Key(KeyCode.F);
+        Assert.False(light.enabled);
+
+        car.transform.position = new Vector3(40f, 5f, 40f);
+        Key(KeyCode.L);
+        Assert.Equal(new Vector3(3f, 0.6f, 0f), car.transform.position);
+        Assert.Equal(Vector3.zero, rb.velocity);
+
+        Key(KeyCode.E);
+        Assert.False(car.IsDriving);
+        Assert.True(player.activeSelf);
+        Assert.False(Go("CarCamera").activeSelf);
+        Assert.Equal(new Vector3(0.6f, 1.1f, 0f), player.transform.position);
+    }
+}
