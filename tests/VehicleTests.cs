@@ -88,4 +88,48 @@ public class VehicleTests : GameTest
         Assert.False(Go("CarCamera").activeSelf);
         Assert.Equal(new Vector3(0.6f, 1.1f, 0f), player.transform.position);
     }
+
+    [Fact]
+    public void FlyingVanEntersFliesToTheLimitAndLandsThePlayer()
+    {
+        var player = BootGame();
+        var van = Object.FindObjectOfType<Cp67FlyingVehicle>();
+        var rb = van.GetComponent<Rigidbody>();
+        var start = van.transform.position;
+        player.transform.position = start + new Vector3(0f, -0.8f, 3f);
+        Host.Step();
+        Assert.True(Shown("E — enter the cyber-bukhanka"));
+        Key(KeyCode.E);
+        Assert.False(player.activeSelf);
+        Assert.False(rb.isKinematic);
+        Assert.True(Go("BukhankaCamera").activeSelf);
+        Assert.True(Unlocked("ACH_BUKHANKA"));
+
+        Host.SetAxis("Vertical", 1f);
+        Host.SetAxis("Horizontal", 1f);
+        Host.Run(1f);
+        Assert.True(van.transform.position.z > start.z + 1f);
+        Assert.InRange(van.transform.eulerAngles.y, 10f, 180f);
+        Host.SetAxis("Vertical", 0f);
+        Host.SetAxis("Horizontal", 0f);
+        // the stand-in's boxes are axis-aligned: head straight so the exit ray misses the van
+        van.transform.rotation = Quaternion.identity;
+        rb.angularVelocity = Vector3.zero;
+
+        van.maxAltitude = 60f;
+        Host.Press(KeyCode.Space);
+        Host.Run(20f, 0.05f);
+        Assert.InRange(van.transform.position.y, start.y + 60f, start.y + 63f);
+        Assert.False(Unlocked("ACH_BUKHANKA_67M"));
+        van.maxAltitude = 120f;
+        Host.Run(2f, 0.05f);
+        Assert.True(Unlocked("ACH_BUKHANKA_67M"));
+        Host.Release(KeyCode.Space);
+
+        Key(KeyCode.E);
+        Assert.True(player.activeSelf);
+        Assert.True(rb.isKinematic);
+        Assert.Equal(1.1f, player.transform.position.y, 3);
+        Assert.Equal(2.2f, Vector3.Distance(Vector3.ProjectOnPlane(player.transform.position - van.transform.position, Vector3.up), Vector3.zero), 1);
+    }
 }
