@@ -132,4 +132,84 @@ public class VehicleTests : GameTest
         Assert.Equal(1.1f, player.transform.position.y, 3);
         Assert.Equal(2.2f, Vector3.Distance(Vector3.ProjectOnPlane(player.transform.position - van.transform.position, Vector3.up), Vector3.zero), 1);
     }
+
+    static Cp67TrafficSetup.PathEntry Path(bool npc, params float[] xz)
+    {
+        var points = new Vector3[xz.Length / 2];
+        for (int i = 0; i < points.Length; i++) points[i] = new Vector3(xz[2 * i], 0f, xz[2 * i + 1]);
+        var creator = new GameObject(npc ? "Walk" : "Road").AddComponent<PathCreation.PathCreator>();
+        creator.path = new PathCreation.VertexPath(points, true);
+        return new Cp67TrafficSetup.PathEntry { path = creator, npc = npc };
+    }
+
+    // Road A: a square ring around the player with a spur out to z 200; road B: a wider ring.
+    static Cp67TrafficSetup.PathEntry _roadA, _roadB, _walk;
+    static GameObject TrafficScene(int cars, int peds)
+    {
+        Random.InitState(67);
+        Scenes.Ground();
+        var player = Scenes.Player(Vector3.zero);
+        new GameObject("SYMETIA_Systems").AddComponent<Cp67Hud>();
+        var setup = new GameObject("Traffic").AddComponent<Cp67TrafficSetup>();
+        setup.targetCars = cars;
+        setup.targetPeds = peds;
+        setup.paths.Add(_roadA = Path(false, -80, -80, 80, -80, 80, 80, 80, 200, 60, 200, 60, 80, -80, 80));
+        setup.paths.Add(_roadB = Path(false, -95, -95, 95, -95, 95, 95, -95, 95));
+        setup.paths.Add(_walk = Path(true, -10, 5, 10, 5, 10, 7, -10, 7));
+        Host.Step();
+        return player;
+    }
+
+    static Cp67TrafficCar[] Cars() => Object.FindObjectsOfType<Cp67TrafficCar>(true).OrderBy(c => c.name).ToArray();
+
+    [Fact]
+    public void TrafficCarsAndPedestriansMoveAlongTheirPaths()
+    {
+        TrafficScene(2, 1);
+        var cars = Cars();
+        var ped = Object.FindObjectOfType<Cp67TrafficPed>();
+        Assert.Equal(2, cars.Length);
+        Assert.All(cars, c => Assert.Equal(4, c.transform.Cast<Transform>().Count(t => t.name == "wheel")));
+        Assert.NotNull(ped.transform.GetChild(0).GetComponent<MeshRenderer>());
+        cars[0].AssignPath(_roadA, 0.1f);
+        ped.AssignPath(_walk, 0f);
+        Assert.Equal(new Vector3(8f, 0f, -80f), cars[0].transform.position);
+        Host.Run(1f);
+        Assert.Equal(-80f, cars[0].transform.position.z, 3);
+        Assert.InRange(cars[0].transform.position.x, 14f, 16f);
+        Assert.Equal(5f, ped.transform.position.z, 3);
+        Assert.InRange(ped.transform.position.x, -9f, -8f);
+    }
+
+    [Fact]
+    public void TrafficStopsForPlayerZonesAndCarsAndKeepsSpeedZones()
+    {
+        var player = TrafficScene(2, 0);
+        var cars = Cars();
+        cars[0].AssignPath(_roadA, 0.1f);
+        cars[1].AssignPath(_roadA, 0.09f);
+        var zone = new GameObject("Zone", typeof(BoxCollider));
+        zone.tag = "Speed_5";
+        zone.GetComponent<BoxCollider>().isTrigger = true;
+        zone.transform.position = new Vector3(-1f, 0f, -80f);
+        player.transform.position = new Vector3(20f, 0f, -80f);
+        Host.Run(2f);
+        Assert.InRange(cars[0].transform.position.x, 13f, 15.2f);
+        Assert.InRange(cars[1].transform.position.x, 5f, 7.5f);
+        Host.Run(6f);
+        Assert.InRange(cars[0].transform.position.x, 14f, 15f);
+        float waiting = cars[1].transform.position.x;
+        Assert.True(waiting < 10f);
+        Host.Run(1f);
+        Assert.Equal(waiting, cars[1].transform.position.x);
+        Host.Run(4f);
+        Assert.True(cars[1].transform.position.x > 13f);
+
+        player.transform.position = Vector3.zero;
+        cars[1].AssignPath(_roadB, 0f);
+        zone.tag = "car_stop";
+        zone.transform.position = new Vector3(40f, 0f, -80f);
+        Host.Run(5f);
+        Assert.InRange(cars[0].transform.position.x, 32f, 35f);
+    }
 }
