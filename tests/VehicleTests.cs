@@ -8,7 +8,6 @@ public class VehicleTests : GameTest
     static GameObject BootGame()
     {
         Host.Boot("NewController");
-        Host.Step();
         return GameObject.FindWithTag("Player");
     }
 
@@ -21,6 +20,9 @@ public class VehicleTests : GameTest
         var car = new GameObject("Car");
         car.transform.position = at;
         car.AddComponent<Rigidbody>().useGravity = false;
+        var box = car.AddComponent<BoxCollider>();
+        box.center = Vector3.up * 0.8f;
+        box.size = new Vector3(1.8f, 1f, 4f);
         foreach (var p in new[] { new Vector3(-0.8f, 0.3f, 1.3f), new Vector3(0.8f, 0.3f, 1.3f), new Vector3(-0.8f, 0.3f, -1.3f), new Vector3(0.8f, 0.3f, -1.3f) })
         {
             var w = new GameObject("WheelCol");
@@ -97,7 +99,7 @@ public class VehicleTests : GameTest
         var rb = van.GetComponent<Rigidbody>();
         var start = van.transform.position;
         player.transform.position = start + new Vector3(0f, -0.8f, 3f);
-        Host.Step();
+        Host.Run(0.1f);
         Assert.True(Shown("E — enter the cyber-bukhanka"));
         Key(KeyCode.E);
         Assert.False(player.activeSelf);
@@ -211,5 +213,139 @@ public class VehicleTests : GameTest
         zone.transform.position = new Vector3(40f, 0f, -80f);
         Host.Run(5f);
         Assert.InRange(cars[0].transform.position.x, 32f, 35f);
+    }
+
+    static Animator Rig(Transform parent, bool human)
+    {
+        var anim = new GameObject("Rig").AddComponent<Animator>();
+        anim.transform.SetParent(parent, false);
+        anim.avatar = new Avatar { isHuman = human };
+        Transform Bone(string name, Transform under)
+        {
+            var t = new GameObject(name).transform;
+            t.SetParent(under, false);
+            t.localPosition = Vector3.up * 0.3f;
+            return t;
+        }
+        var hips = Bone("Hips", anim.transform);
+        var spine = Bone("Spine", hips);
+        Bone("Head", spine);
+        foreach (var side in new[] { "Left", "Right" })
+        {
+            Bone(side + "LowerArm", Bone(side + "UpperArm", spine));
+            Bone(side + "LowerLeg", Bone(side + "UpperLeg", hips));
+        }
+        return anim;
+    }
+
+    [Fact]
+    public void RammedCarRespawnsAndHitPedestrianFallsAsRagdollWithAQuip()
+    {
+        var player = TrafficScene(1, 1);
+        var car = Cars()[0];
+        var ped = Object.FindObjectOfType<Cp67TrafficPed>();
+        car.AssignPath(_roadA, 0.1f);
+        ped.AssignPath(_walk, 0f);
+        var model = ped.transform.GetChild(0);
+        var anim = Rig(model, true);
+        var rammer = Car(new Vector3(8f, 0f, -80f)).GetComponent<Rigidbody>();
+        rammer.velocity = new Vector3(15f, 0f, 0f);
+        Host.Step();
+        var body = car.GetComponent<Rigidbody>();
+        Assert.False(body.isKinematic);
+        Assert.True(body.velocity.x > 1f && body.velocity.y > 0f);
+
+        rammer.velocity = new Vector3(4f, 0f, 0f);
+        rammer.transform.position = ped.transform.position;
+        Host.Step();
+        var quips = (string[])typeof(Cp67TrafficManager).GetField("QuipsEn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        Assert.Contains(Host.GuiLabels, quips.Contains);
+        Assert.Null(model.parent);
+        Assert.False(anim.enabled);
+        Assert.Equal(11, model.GetComponentsInChildren<Rigidbody>().Length);
+        var hips = model.Find("Rig/Hips").GetComponent<Rigidbody>();
+        Assert.True(hips.velocity.y > 50f && hips.velocity.x > 50f);
+        Assert.Equal(hips, model.Find("Rig/Hips/Spine").GetComponent<CharacterJoint>().connectedBody);
+        Assert.Equal(hips, model.Find("Rig/Hips/LeftUpperLeg").GetComponent<CharacterJoint>().connectedBody);
+
+        var plain = Rig(null, false);
+        Assert.False(Cp67Ragdoll.TryMakeRagdoll(plain.gameObject, Vector3.one));
+        plain.avatar = null;
+        Assert.False(Cp67Ragdoll.TryMakeRagdoll(plain.gameObject, Vector3.one));
+        Assert.Empty(plain.GetComponentsInChildren<Rigidbody>());
+        Assert.True(plain.enabled);
+
+        rammer.gameObject.SetActive(false);
+        Host.Run(10f, 0.05f);
+        Assert.True(body.isKinematic);
+        Assert.Equal(0f, car.transform.position.y);
+        Assert.InRange(car.transform.position.magnitude, 40f, 145f);
+        Assert.Equal(1, ped.transform.childCount);
+        Assert.True(ped.GetComponent<CapsuleCollider>().enabled);
+    }
+
+    [Fact]
+    public void TrafficRecyclesOnItsPathBeyond170mAndFollowsTheSettingOnChange()
+    {
+        TrafficScene(2, 1);
+        var cars = Cars();
+        cars[0].AssignPath(_roadA, 0.5f);
+        cars[1].AssignPath(_roadA, 370f / 880f);
+        Host.Run(0.6f);
+        var road = _roadA.path.path;
+        var at = cars[0].transform.position;
+        Assert.InRange(at.magnitude, 45f, 145f);
+        Assert.Equal(0f, Vector3.Distance(road.GetPointAtDistance(road.GetClosestDistanceAlongPath(at)), at), 2);
+        Assert.Equal(80f, cars[1].transform.position.x, 3);
+        Assert.InRange(cars[1].transform.position.z, 130f, 140f);
+
+        var all = cars.Select(c => c.gameObject).Append(Object.FindObjectOfType<Cp67TrafficPed>().gameObject).ToArray();
+        traffic_option.traffic = 0;
+        Host.Step();
+        Assert.All(all, g => Assert.False(g.activeSelf));
+        traffic_option.traffic = 1;
+        Host.Step();
+        Assert.All(all, g => Assert.True(g.activeSelf));
+        all[0].SetActive(false);
+        Host.Step();
+        Assert.False(all[0].activeSelf);
+    }
+
+    static Vector3[] Named(string name) =>
+        Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.position).ToArray();
+
+    [Fact]
+    public void TrafficLightsFollowTheBarrierAndPropsLineTheStreets()
+    {
+        var player = BootGame();
+        var barrier = new GameObject("Barrier").AddComponent<perekrestok_stop>();
+        barrier.transform.position = new Vector3(0f, 0f, 50f);
+        barrier.pos = new Vector3(20f, 0f, 50f);
+        var setup = new GameObject("Traffic").AddComponent<Cp67TrafficSetup>();
+        setup.targetCars = setup.targetPeds = 0;
+        setup.paths.Add(Path(false, -100, 30, 100, 30));
+        setup.paths.Add(Path(true, -100, -60, 100, -60));
+        Host.Run(0.1f);
+
+        var poles = Object.FindObjectsOfType<Transform>().Where(t => t.name == "SYMETIA_TrafficLight").ToArray();
+        Assert.Equal(new[] { new Vector3(0f, 0f, 54.2f), new Vector3(20f, 0f, 45.8f) }, poles.Select(p => p.position));
+        Light Lamp(int i) => poles[i].GetComponentInChildren<Light>();
+        Assert.Equal(new Color(1f, 0.2f, 0.15f), Lamp(0).color);
+        Assert.Equal(new Color(0.2f, 1f, 0.4f), Lamp(1).color);
+        Host.Run(5f);
+        Assert.Equal(new Color(0.2f, 1f, 0.4f), Lamp(0).color);
+        Assert.Equal(new Color(1f, 0.2f, 0.15f), Lamp(1).color);
+        player.transform.position = new Vector3(0f, 0f, 250f);
+        Host.Run(0.1f);
+        Assert.All(poles, p => Assert.False(p.gameObject.activeSelf));
+        player.transform.position = Vector3.zero;
+        Host.Run(0.1f);
+        Assert.All(poles, p => Assert.True(p.gameObject.activeSelf));
+
+        var lamps = Named("SYMETIA_StreetLamp");
+        Assert.Equal(9, lamps.Length);
+        Assert.All(lamps, l => Assert.Contains(l.z, new[] { 24.5f, 35.5f }));
+        Assert.Equal(new[] { 24.5f, 35.5f }, lamps.Take(2).Select(l => l.z));
+        Assert.Equal(new[] { new Vector3(-2f, 0f, 45.8f), new Vector3(22f, 0f, 54.2f) }, Named("SYMETIA_RoadSign"));
     }
 }
