@@ -241,7 +241,7 @@ public class VehicleTests : GameTest
     [Fact]
     public void RammedCarRespawnsAndHitPedestrianFallsAsRagdollWithAQuip()
     {
-        var player = TrafficScene(1, 1);
+        TrafficScene(1, 1);
         var car = Cars()[0];
         var ped = Object.FindObjectOfType<Cp67TrafficPed>();
         car.AssignPath(_roadA, 0.1f);
@@ -314,8 +314,8 @@ public class VehicleTests : GameTest
     static Vector3[] Named(string name) =>
         Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.position).ToArray();
 
-    [Fact]
-    public void TrafficLightsFollowTheBarrierAndPropsLineTheStreets()
+    // The game scene with a barrier from (0, 0, 50) to (20, 0, 50), a road along z 30 and a walkway.
+    static GameObject StreetScene()
     {
         var player = BootGame();
         var barrier = new GameObject("Barrier").AddComponent<perekrestok_stop>();
@@ -326,7 +326,13 @@ public class VehicleTests : GameTest
         setup.paths.Add(Path(false, -100, 30, 100, 30));
         setup.paths.Add(Path(true, -100, -60, 100, -60));
         Host.Run(0.1f);
+        return player;
+    }
 
+    [Fact]
+    public void TrafficLightsFollowTheBarrierNearThePlayer()
+    {
+        var player = StreetScene();
         var poles = Object.FindObjectsOfType<Transform>().Where(t => t.name == "SYMETIA_TrafficLight").ToArray();
         Assert.Equal(new[] { new Vector3(0f, 0f, 54.2f), new Vector3(20f, 0f, 45.8f) }, poles.Select(p => p.position));
         Light Lamp(int i) => poles[i].GetComponentInChildren<Light>();
@@ -341,7 +347,12 @@ public class VehicleTests : GameTest
         player.transform.position = Vector3.zero;
         Host.Run(0.1f);
         Assert.All(poles, p => Assert.True(p.gameObject.activeSelf));
+    }
 
+    [Fact]
+    public void StreetLampsLineTheRoadAndSignsStandAtTheStops()
+    {
+        StreetScene();
         var lamps = Named("SYMETIA_StreetLamp");
         Assert.Equal(9, lamps.Length);
         Assert.All(lamps, l => Assert.Contains(l.z, new[] { 24.5f, 35.5f }));
