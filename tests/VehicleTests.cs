@@ -51,7 +51,7 @@ public class VehicleTests : GameTest
         Key(KeyCode.E);
         Assert.True(car.IsDriving);
         Assert.False(player.activeSelf);
-        Assert.True(Go("CarCamera").activeSelf);
+        Assert.True(car.transform.Find("CarCamera").gameObject.activeSelf);
         Assert.True(Unlocked("ACH_ZHIGULI"));
         Assert.True(Shown("Cyber-zhiguli: W/S"));
 
@@ -87,7 +87,7 @@ public class VehicleTests : GameTest
         Key(KeyCode.E);
         Assert.False(car.IsDriving);
         Assert.True(player.activeSelf);
-        Assert.False(Go("CarCamera").activeSelf);
+        Assert.False(car.transform.Find("CarCamera").gameObject.activeSelf);
         Assert.Equal(new Vector3(0.6f, 1.1f, 0f), player.transform.position);
     }
 
