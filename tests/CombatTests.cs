@@ -38,8 +38,6 @@ public class CombatTests : GameTest
         Host.Run(0.1f);
     }
 
-    static bool Shows(string text) => Host.GuiLabels.Any(l => l.Contains(text));
-
     [Fact]
     public void WeaponsDrawFireReloadAndHolster()
     {
@@ -214,7 +212,7 @@ public class CombatTests : GameTest
         {
             patrol[i].TakeDamage(50f);
             Host.Step();
-            if (i is 1 or 2) Assert.Equal(i == 2, Shows("3 patrol drones left"));
+            if (i is 1 or 2) Assert.Equal(i == 2, Shown("3 patrol drones left"));
         }
         Cp67SideMissions.Instance.OnEnemyKilled(patrol[5]);
         Assert.Equal(1, Count("SYMETIA_Pickup_Rifle"));
@@ -253,12 +251,12 @@ public class CombatTests : GameTest
         Cp67SideMissions.Instance.OnCheckpoint(1);
         Assert.Equal((1, 0), (Count("SYMETIA_RaceRing_1"), Count("SYMETIA_RaceRing_2")));
         Host.Run(68f, 0.1f);
-        Assert.True(Shows("Time's up!"));
+        Assert.True(Shown("Time's up!"));
         Assert.Equal(0, Count("SYMETIA_RaceRing_1"));
         MoveTo(player, start);
         for (int i = 1; i <= 8; i++)
             MoveTo(player, new Vector3(50f * i, 0f, 100f));
-        Assert.True(Shows("Race complete!"));
+        Assert.True(Shown("Race complete!"));
         Assert.True(Cp67Achievements.IsUnlocked(Symetia.ACH_RACE));
         Assert.Equal(0, Count("SYMETIA_Beacon"));
     }
@@ -276,12 +274,12 @@ public class CombatTests : GameTest
         var npc = colleagues.First(c => c.name == "SYMETIA_Colleague_0");
         var walker = npc.GetComponent<Cp67AmbientWalker>();
         MoveTo(player, npc.transform.position + Vector3.right);
-        Assert.True(Shows("Enter — talk"));
+        Assert.True(Shown("Enter — talk"));
         Key(KeyCode.Return);
-        Assert.True(Shows("Colleague: Marcus, up all night again?"));
+        Assert.True(Shown("Colleague: Marcus, up all night again?"));
         Assert.False(walker.enabled);
         Key(KeyCode.Return);
-        Assert.True(Shows("Real coffee in City 67"));
+        Assert.True(Shown("Real coffee in City 67"));
         Key(KeyCode.Return);
         Assert.True(walker.enabled);
         Assert.False(Cp67Hud.DialogActive);
@@ -322,11 +320,11 @@ public class CombatTests : GameTest
         talk.linesRu = new[] { "Привет" };
         talk.linesEn = new[] { "Hi" };
         Key(KeyCode.Return);
-        Assert.False(Shows("Enter — поговорить") || Cp67Hud.DialogActive);
+        Assert.False(Shown("Enter — поговорить") || Cp67Hud.DialogActive);
         MoveTo(player, new Vector3(0f, 0f, 3.5f));
-        Assert.True(Shows("Enter — поговорить"));
+        Assert.True(Shown("Enter — поговорить"));
         Key(KeyCode.Return);
-        Assert.True(Shows("Привет"));
+        Assert.True(Shown("Привет"));
         Assert.False(walker.enabled);
         Assert.True(npc.transform.forward.z < -0.99f);
         Cp67Hud.ShowDialog(new[] { "Other" });

@@ -53,4 +53,7 @@ public abstract class GameTest : IDisposable
     }
 
     protected static string Text(string name) => Find<TMP_Text>(name).text;
+
+    /// <summary>Whether an OnGUI label of the last frame holds the text.</summary>
+    protected static bool Shown(string text) => Host.GuiLabels.Any(l => l.Contains(text));
 }

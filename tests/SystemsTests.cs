@@ -23,7 +23,6 @@ public class SystemsTests : GameTest
     }
 
     static int Count(string name) => Object.FindObjectsOfType<Transform>(true).Count(t => t.name == name);
-    static bool Gui(string text) => Host.GuiLabels.Any(l => l.Contains(text));
     static string Setup() => Host.Log.Last(l => l.Contains("Systems initialized"));
 
     [Fact]
@@ -128,11 +127,11 @@ public class SystemsTests : GameTest
         Assert.Equal(1, PlayerPrefs.GetInt("SYMETIA_ACH_ACH_RACE"));
         Assert.False(Cp67Achievements.IsUnlocked(Symetia.ACH_SEMKI));
         Host.Step();
-        Assert.True(Gui("Achievement unlocked!") && Gui("City 67 Melomane"));
+        Assert.True(Shown("Achievement unlocked!") && Shown("City 67 Melomane"));
         Host.Run(3.9f);
-        Assert.True(Gui("City 67 Melomane"));
+        Assert.True(Shown("City 67 Melomane"));
         Host.Run(0.2f);
-        Assert.True(Gui("City 67 Racer"));
+        Assert.True(Shown("City 67 Racer"));
         Host.Run(4f);
         Assert.Empty(Host.GuiLabels);
 
@@ -148,36 +147,36 @@ public class SystemsTests : GameTest
         var player = Game();
         Cp67Hud.Notify("Hello", 1f);
         Host.Step();
-        Assert.True(Gui("Hello") && Gui("HP 100"));
+        Assert.True(Shown("Hello") && Shown("HP 100"));
         Host.Run(1.1f);
-        Assert.False(Gui("Hello"));
+        Assert.False(Shown("Hello"));
 
         for (int i = 0; i < 5; i++) { Cp67Hud.Prompt("E - open"); Host.Step(); }
-        Assert.True(Gui("E - open"));
+        Assert.True(Shown("E - open"));
         Host.Run(0.05f);
-        Assert.False(Gui("E - open"));
+        Assert.False(Shown("E - open"));
 
         int done = 0;
         Cp67Hud.ShowDialog(new[] { "Line one", "Line two" }, () => done++);
         Host.Step();
-        Assert.True(Gui("Line one") && Cp67Hud.DialogActive);
+        Assert.True(Shown("Line one") && Cp67Hud.DialogActive);
         Key(KeyCode.Return);
-        Assert.True(Gui("Line two"));
+        Assert.True(Shown("Line two"));
         Assert.Equal(0, done);
         Key(KeyCode.Return);
         Assert.Equal(1, done);
-        Assert.False(Gui("Line two") || Cp67Hud.DialogActive);
+        Assert.False(Shown("Line two") || Cp67Hud.DialogActive);
 
         Cp67Inventory.Instance.hasPistol = true;
         Cp67Inventory.Instance.energyAmmo = 24;
         Key(KeyCode.Alpha1);
-        Assert.True(Gui("ZH-9 'Zhuk'") && Gui("12 / 12"));
+        Assert.True(Shown("ZH-9 'Zhuk'") && Shown("12 / 12"));
 
         player.GetComponent<PlayerController>().enabled = false;
         Cp67Hud.ShowDialog(new[] { "Cutscene" });
         Host.Step();
-        Assert.True(Gui("Cutscene"));
-        Assert.False(Gui("HP ") || Gui("/ 12") || Cp67Hud.GameplayHudAllowed);
+        Assert.True(Shown("Cutscene"));
+        Assert.False(Shown("HP ") || Shown("/ 12") || Cp67Hud.GameplayHudAllowed);
     }
 
     [Fact]
@@ -194,9 +193,9 @@ public class SystemsTests : GameTest
         Assert.Equal(new[] { "Запись~Record", "Второе~Second" }, inv.loreItems);
 
         Key(KeyCode.Tab);
-        Assert.True(Gui("INVENTORY") && Gui("Semki: 3/7") && Gui("• Second"));
+        Assert.True(Shown("INVENTORY") && Shown("Semki: 3/7") && Shown("• Second"));
         Key(KeyCode.Tab);
-        Assert.False(Gui("INVENTORY"));
+        Assert.False(Shown("INVENTORY"));
 
         Key(KeyCode.Q);
         Assert.Equal(2, inv.medkits);
@@ -208,7 +207,7 @@ public class SystemsTests : GameTest
 
         player.GetComponent<PlayerController>().enabled = false;
         Key(KeyCode.Tab);
-        Assert.False(Gui("INVENTORY"));
+        Assert.False(Shown("INVENTORY"));
 
         inv.loreItems.Clear();
         inv.Save();
@@ -236,14 +235,14 @@ public class SystemsTests : GameTest
         Assert.Equal(90, PlayerPrefs.GetInt("SYMETIA_INV_PAMMO"));
         Assert.Equal("Записка~Note", PlayerPrefs.GetString("SYMETIA_INV_LORE"));
         Assert.True(Cp67Achievements.IsUnlocked(Symetia.ACH_GUN_FOUND));
-        Assert.True(Gui("Record added to inventory (Tab): Note"));
+        Assert.True(Shown("Record added to inventory (Tab): Note"));
         Assert.DoesNotContain(Object.FindObjectsOfType<Cp67Pickup>(), p => p.transform.position == at);
         Assert.True(kept);
 
         inv.semki = 6;
         Cp67Pickup.Spawn(Cp67Pickup.Kind.Semki, at);
         Host.Run(0.1f);
-        Assert.True(Gui("A stash of semki! (7/7)"));
+        Assert.True(Shown("A stash of semki! (7/7)"));
         Assert.True(Cp67Achievements.IsUnlocked(Symetia.ACH_SEMKI));
 
         Object.Destroy(inv);
@@ -272,7 +271,7 @@ public class SystemsTests : GameTest
         Assert.Equal(new Vector3(0f, 1.2f, -10f), player.transform.position);
         Assert.True(player.GetComponent<CharacterController>().enabled);
         Host.Step();
-        Assert.True(Gui("You woke up at home"));
+        Assert.True(Shown("You woke up at home"));
         hp.TakeDamage(10f);
         Assert.Equal(40f, hp.health);
     }

@@ -11,8 +11,6 @@ public class VehicleTests : GameTest
         return GameObject.FindWithTag("Player");
     }
 
-    static bool Shown(string text) => Host.GuiLabels.Any(l => l.Contains(text));
-
     static bool Unlocked(string id) => Cp67Achievements.IsUnlocked(id);
 
     static Cp67CarController Car(Vector3 at)

@@ -91,6 +91,7 @@ namespace UnityEngine
             try { build(); }
             catch (Exception e) { Errors.Add(e); Console.Error.WriteLine(e); }
             EndBuild();
+            GuiLabels.Clear();
             SceneManager.RaiseLoaded(ActiveScene);
         }
 
@@ -273,7 +274,7 @@ namespace UnityEngine
                 {
                     if (f.IsInitOnly && !engineType) continue;
                     if (!engineType && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (f.IsNotSerialized || f.Name == "awoken" || f.Name == "started") continue;
+                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.Name == "awoken" || f.Name == "started") continue;
                     f.SetValue(dst, Remap(f.GetValue(src), map));
                 }
             }
@@ -281,7 +282,7 @@ namespace UnityEngine
         static object Remap(object v, Dictionary<Object, Object> map)
         {
             if (v is Object o) return map.TryGetValue(o, out var n) ? n : o;
-            if (v is Array a && !(a is string))
+            if (v is Array a)
             {
                 var copy = (Array)a.Clone();
                 for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
