@@ -13,17 +13,13 @@ namespace PathCreation
     {
         readonly Vector3[] _points;
         readonly float[] _cumulative;
-        public readonly bool isClosedLoop;
         public float length { get; }
-        public int NumPoints => _points.Length;
-        public Vector3 GetPoint(int i) => _points[i];
 
         public VertexPath(IList<Vector3> points, bool closed)
         {
             var list = new List<Vector3>(points);
             if (closed && list.Count > 1) list.Add(list[0]);
             _points = list.ToArray();
-            isClosedLoop = closed;
             _cumulative = new float[_points.Length];
             for (int i = 1; i < _points.Length; i++)
                 _cumulative[i] = _cumulative[i - 1] + Vector3.Distance(_points[i - 1], _points[i]);

@@ -7,18 +7,16 @@ namespace UnityEngine
 {
     public enum HumanBodyBones
     {
-        Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest,
-        Neck, Head, LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm,
-        LeftHand, RightHand, LastBone = 55
+        Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, Spine,
+        Head, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm
     }
     public class Avatar : Object
     {
         public bool isHuman;
-        public bool isValid = true;
     }
     public class RuntimeAnimatorController : Object { }
-    public class AnimationClip : Object { public float length; public WrapMode wrapMode; }
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public class AnimationClip : Object { }
+    public enum WrapMode { Loop = 2 }
 
     public class Animator : Behaviour
     {
@@ -26,18 +24,10 @@ namespace UnityEngine
         public Avatar avatar;
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        public bool applyRootMotion;
         public bool isHuman => avatar != null && avatar.isHuman;
         public void SetFloat(string n, float v) => _params[n] = v;
         public float GetFloat(string n) => _params.TryGetValue(n, out var v) ? (float)v : 0f;
-        public void SetBool(string n, bool v) => _params[n] = v;
-        public bool GetBool(string n) => _params.TryGetValue(n, out var v) && (bool)v;
-        public void SetInteger(string n, int v) => _params[n] = v;
-        public int GetInteger(string n) => _params.TryGetValue(n, out var v) ? (int)v : 0;
-        public void SetTrigger(string n) => _params[n] = true;
-        public void ResetTrigger(string n) => _params.Remove(n);
         public void Play(string state) { _params["state"] = state; }
-        public void Rebind() { }
         public Transform GetBoneTransform(HumanBodyBones bone)
         {
             if (!isHuman) return null;
@@ -59,10 +49,7 @@ namespace UnityEngine
     {
         public AnimationClip clip;
         public WrapMode wrapMode;
-        public bool playAutomatically = true;
         public bool isPlaying { get; private set; }
         public bool Play() { isPlaying = clip != null; return isPlaying; }
-        public bool Play(string name) { isPlaying = true; return true; }
-        public void Stop() { isPlaying = false; }
     }
 }
