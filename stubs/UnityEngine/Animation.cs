@@ -7,8 +7,8 @@ namespace UnityEngine
 {
     public enum HumanBodyBones
     {
-        Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, Spine,
-        Head, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm
+        Hips, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, Spine = 7,
+        Head = 10, LeftUpperArm = 13, RightUpperArm, LeftLowerArm, RightLowerArm
     }
     public class Avatar : Object
     {

@@ -3,22 +3,12 @@
 // size. Not the engine's code.
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextClipping { Overflow, Clip }
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-        public int fontSize = 14;
-    }
+    public enum TextAnchor { UpperLeft, MiddleCenter = 4, MiddleRight, LowerRight = 8 }
+    public enum FontStyle { Normal, Bold, BoldAndItalic = 3 }
 
     public class GUIStyleState
     {
         public Color textColor = Color.black;
-        public Texture2D background;
     }
     public class RectOffset
     {
@@ -32,10 +22,7 @@ namespace UnityEngine
     public class GUIContent
     {
         public string text = "";
-        public Texture image;
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text ?? ""; }
-        public static GUIContent none => new GUIContent("");
     }
 
     public class GUIStyle
@@ -43,17 +30,14 @@ namespace UnityEngine
         public int fontSize;
         public FontStyle fontStyle;
         public TextAnchor alignment;
-        public bool wordWrap, richText = true;
-        public TextClipping clipping;
-        public Font font;
-        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
-        public RectOffset padding = new RectOffset(), margin = new RectOffset();
+        public bool wordWrap;
+        public GUIStyleState normal = new GUIStyleState();
+        public RectOffset padding = new RectOffset();
         public GUIStyle() { }
         public GUIStyle(GUIStyle other)
         {
             fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment; wordWrap = other.wordWrap;
-            richText = other.richText; clipping = other.clipping; font = other.font;
-            normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
+            normal = new GUIStyleState { textColor = other.normal.textColor };
             padding = new RectOffset(other.padding.left, other.padding.right, other.padding.top, other.padding.bottom);
         }
         float Size => fontSize > 0 ? fontSize : 13;
@@ -82,27 +66,14 @@ namespace UnityEngine
     public class GUISkin : Object
     {
         public GUIStyle label = new GUIStyle { normal = { textColor = Color.white } };
-        public GUIStyle box = new GUIStyle();
-        public GUIStyle button = new GUIStyle { alignment = TextAnchor.MiddleCenter };
-        public Font font;
     }
 
     public static class GUI
     {
         public static Color color = Color.white;
-        public static Color backgroundColor = Color.white;
-        public static Color contentColor = Color.white;
-        public static int depth;
-        public static bool enabled = true;
         public static GUISkin skin { get; set; } = new GUISkin();
-        public static void Label(Rect r, string text) => Host.GuiLabels.Add(text ?? "");
         public static void Label(Rect r, string text, GUIStyle style) => Host.GuiLabels.Add(text ?? "");
-        public static void Label(Rect r, GUIContent content) => Host.GuiLabels.Add(content?.text ?? "");
         public static void Label(Rect r, GUIContent content, GUIStyle style) => Host.GuiLabels.Add(content?.text ?? "");
-        public static void Box(Rect r, string text) => Host.GuiLabels.Add(text ?? "");
-        public static void Box(Rect r, string text, GUIStyle style) => Host.GuiLabels.Add(text ?? "");
-        public static bool Button(Rect r, string text) { Host.GuiLabels.Add(text ?? ""); return false; }
         public static void DrawTexture(Rect r, Texture t) { }
-        public static void DrawTexture(Rect r, Texture t, ScaleMode mode) { }
     }
 }

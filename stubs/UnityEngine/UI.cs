@@ -6,20 +6,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { WorldSpace = 2 }
     public class Canvas : Behaviour
     {
         public RenderMode renderMode;
-        public int sortingOrder;
-        public Camera worldCamera;
-        public float scaleFactor = 1f;
-        public bool overrideSorting;
         internal override void OnAddedInternal() => UI.Graphic.EnsureRect(gameObject);
-    }
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true;
     }
 }
 
@@ -29,16 +20,12 @@ namespace UnityEngine.Events
     {
         readonly List<Action> _listeners = new List<Action>();
         public void AddListener(Action a) => _listeners.Add(a);
-        public void RemoveListener(Action a) => _listeners.Remove(a);
-        public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke() { foreach (var a in _listeners.ToArray()) a(); }
     }
     public class UnityEvent<T>
     {
         readonly List<Action<T>> _listeners = new List<Action<T>>();
         public void AddListener(Action<T> a) => _listeners.Add(a);
-        public void RemoveListener(Action<T> a) => _listeners.Remove(a);
-        public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke(T v) { foreach (var a in _listeners.ToArray()) a(v); }
     }
 }
@@ -49,24 +36,19 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : Behaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+        public enum ScaleMode { ScaleWithScreenSize = 1 }
+        public enum ScreenMatchMode { MatchWidthOrHeight }
         public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800, 600);
         public ScreenMatchMode screenMatchMode;
         public float matchWidthOrHeight;
-        public float scaleFactor = 1f;
         internal override void OnAddedInternal() => Graphic.EnsureRect(gameObject);
     }
-    public class GraphicRaycaster : Behaviour { }
 
     public abstract class Graphic : Behaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public Material material;
         public RectTransform rectTransform => (RectTransform)transform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
         internal override void OnAddedInternal() => EnsureRect(gameObject);
         /// <summary>UI components live on a RectTransform, as in the engine.</summary>
         internal static void EnsureRect(GameObject go)
@@ -80,51 +62,39 @@ namespace UnityEngine.UI
             foreach (var c in old.children) { rt.children.Add(c); c._parent = rt; }
             go.components[0] = rt;
         }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
-        public void CrossFadeColor(Color c, float duration, bool ignoreTimeScale, bool useAlpha) { color = c; }
     }
     public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public enum Type { Simple }
         public Sprite sprite;
         public Type type;
         public bool preserveAspect;
-        public float fillAmount = 1f;
-        public FillMethod fillMethod;
     }
-    public class RawImage : MaskableGraphic { public Texture texture; }
 
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public Font font;
         public int fontSize = 14;
         public FontStyle fontStyle;
         public TextAnchor alignment;
-        public bool supportRichText = true;
     }
-    public class Outline : Behaviour { public Color effectColor = Color.black; public Vector2 effectDistance = new Vector2(1, -1); }
 
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
-        public float colorMultiplier, fadeDuration;
+        public Color normalColor, highlightedColor, pressedColor, selectedColor;
+        public float fadeDuration;
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
             normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
-            selectedColor = new Color(0.96f, 0.96f, 0.96f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f, fadeDuration = 0.1f
+            selectedColor = new Color(0.96f, 0.96f, 0.96f), fadeDuration = 0.1f
         };
     }
     public class Selectable : Behaviour
     {
         public ColorBlock colors = ColorBlock.defaultColorBlock;
-        public bool interactable = true;
-        public Graphic targetGraphic;
         internal override void OnAddedInternal() => Graphic.EnsureRect(gameObject);
-        public void Select() { }
     }
     public class Button : Selectable
     {
@@ -136,7 +106,6 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
         float _value;
         public float minValue, maxValue = 1f;
-        public bool wholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
         public float value
         {
@@ -144,16 +113,10 @@ namespace UnityEngine.UI
             set
             {
                 var v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
                 if (v == _value) return;
                 _value = v;
                 onValueChanged.Invoke(v);
             }
         }
-        public void SetValueWithoutNotify(float v) => _value = Mathf.Clamp(v, minValue, maxValue);
-    }
-    public class Toggle : Selectable
-    {
-        public bool isOn;
     }
 }
