@@ -20,12 +20,8 @@ namespace UnityEngine
         public static int frameCount;
         public static float time => Host.InFixedStep ? fixedTime : _time;
         public static float deltaTime => Host.InFixedStep ? fixedDeltaTime : _deltaTime;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float unscaledDeltaTime => _unscaledDeltaTime;
-        public static float unscaledTime => _realtime;
         public static float realtimeSinceStartup => _realtime;
-        public static float timeSinceLevelLoad => _time;
-        public static float smoothDeltaTime => _deltaTime;
         internal static void BeginFrame(float dt)
         {
             _unscaledDeltaTime = dt;
@@ -42,16 +38,12 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Pause = 19, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
-        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-        KeypadPeriod, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
-        UpArrow, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
+        Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2,
+        E = 101, F, G, H, L = 108, P = 112, Q, R,
+        KeypadEnter = 271,
+        RightShift = 303, LeftShift, RightControl, LeftControl,
+        Mouse0 = 323
     }
 
     public static class Input
@@ -59,24 +51,15 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>(), _down = new HashSet<KeyCode>(),
             _up = new HashSet<KeyCode>(), _tapped = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
-        public static Vector3 mousePosition;
-        public static Vector2 mouseScrollDelta;
-        public static bool anyKey => _held.Count > 0;
-        public static bool anyKeyDown => _down.Count > 0;
 
         public static bool GetKey(KeyCode k) => _held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => _down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => _up.Contains(k);
-        public static bool GetKey(string name) => GetKey(ToKeyCode(name));
         public static bool GetKeyDown(string name) => GetKeyDown(ToKeyCode(name));
         public static bool GetKeyUp(string name) => GetKeyUp(ToKeyCode(name));
         public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
-        public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
         public static float GetAxis(string name) => _axes.TryGetValue(name, out var v) ? v : 0f;
-        public static float GetAxisRaw(string name) { float v = GetAxis(name); return v > 0 ? 1 : v < 0 ? -1 : 0; }
-        public static bool GetButton(string name) => false;
-        public static bool GetButtonDown(string name) => false;
 
         /// <summary>Key names as the engine writes them ("p", "return", "left shift", "[enter]", "1").</summary>
         internal static KeyCode ToKeyCode(string name)
@@ -104,12 +87,11 @@ namespace UnityEngine
         internal static void Reset()
         {
             _held.Clear(); _down.Clear(); _up.Clear(); _tapped.Clear(); _axes.Clear();
-            mousePosition = Vector3.zero;
         }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
-    public enum CursorMode { Auto, ForceSoftware }
+    public enum CursorLockMode { None, Locked }
+    public enum CursorMode { ForceSoftware = 1 }
     public static class Cursor
     {
         public static bool visible = true;
@@ -117,39 +99,25 @@ namespace UnityEngine
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode mode) { }
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    public struct Resolution { public int width, height; }
+    public enum FullScreenMode { FullScreenWindow = 1 }
     public static class Screen
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen = true;
-        public static FullScreenMode fullScreenMode = FullScreenMode.FullScreenWindow;
-        public static float dpi => 96f;
-        public static Resolution currentResolution => new Resolution { width = width, height = height };
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
+        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; }
     }
     public class Display
     {
         public static Display main { get; } = new Display();
-        public static Display[] displays => new[] { main };
         public int systemWidth => 1920;
         public int systemHeight => 1080;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
     }
 
     public static class Application
     {
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static string version => "1.0";
-        public static int targetFrameRate = -1;
-        public static bool runInBackground;
-        public static string persistentDataPath => AppContext.BaseDirectory;
         public static void Quit() => Host.QuitRequested = true;
-        public static void OpenURL(string url) { }
     }
 
     public class Logger
@@ -168,15 +136,7 @@ namespace UnityEngine
             if (Host.EchoLog) Console.WriteLine(line);
         }
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
-        public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
-        public static void LogException(Exception e) => Write("Exception: ", e);
-        public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
-        public static void DrawLine(Vector3 a, Vector3 b, Color c, float d = 0f) { }
-        public static void DrawRay(Vector3 a, Vector3 dir, Color c, float d = 0f) { }
     }
 
     /// <summary>Kept in a JSON file beside the program, so a second run sees what the first saved.</summary>
@@ -215,7 +175,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") =>
             Values.TryGetValue(key, out var e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
     }
@@ -235,12 +194,10 @@ namespace UnityEngine
                         return _root = Path.Combine(d.FullName, "Resources");
                 return _root = Path.Combine(AppContext.BaseDirectory, "Resources");
             }
-            set => _root = value;
         }
         static readonly Dictionary<(string, Type), Object> _cache = new Dictionary<(string, Type), Object>();
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             var dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? "");
@@ -298,34 +255,23 @@ namespace UnityEngine
     public class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
         public RuntimeInitializeLoadType loadType;
-        public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType t) { loadType = t; }
     }
-    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad, AfterAssembliesLoaded, BeforeSplashScreen, SubsystemRegistration }
+    public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad, SubsystemRegistration = 4 }
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)]
     public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field)]
-    public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
-    [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
+    public class TextAreaAttribute : Attribute { public TextAreaAttribute(int min, int max) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t0, Type t1) { m_Type0 = t0; m_Type1 = t1; }
     }
-    [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class ExecuteAlways : Attribute { }
 }
 
 namespace UnityEngine.SceneManagement
@@ -334,17 +280,11 @@ namespace UnityEngine.SceneManagement
     {
         public Scene(string name) { this.name = name; }
         public string name { get; }
-        public bool isLoaded => !string.IsNullOrEmpty(name);
-        public bool IsValid() => isLoaded;
-        public GameObject[] GetRootGameObjects() =>
-            Host_Roots();
-        static GameObject[] Host_Roots() => Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null).Select(t => t.gameObject).ToArray();
     }
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCount => 1;
         public static Scene GetActiveScene() => Host.ActiveScene;
         public static void LoadScene(string name) => Host.RequestScene(name);
         public static void LoadScene(string name, LoadSceneMode mode) => Host.RequestScene(name);

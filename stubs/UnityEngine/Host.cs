@@ -462,7 +462,6 @@ namespace UnityEngine
         public static void PressMouse(int button) => Input.Press(KeyCode.Mouse0 + button);
         public static void ReleaseMouse(int button) => Input.Release(KeyCode.Mouse0 + button);
         public static void TapMouse(int button) => Input.Tap(KeyCode.Mouse0 + button);
-        public static Vector3 MousePosition { get => Input.mousePosition; set => Input.mousePosition = value; }
     }
 
     public class Coroutine : YieldInstruction
