@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float _time, _deltaTime, _unscaledDeltaTime, _realtime;
+        static float _time, _deltaTime, _unscaledDeltaTime;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
         public static float fixedTime;
@@ -21,17 +21,15 @@ namespace UnityEngine
         public static float time => Host.InFixedStep ? fixedTime : _time;
         public static float deltaTime => Host.InFixedStep ? fixedDeltaTime : _deltaTime;
         public static float unscaledDeltaTime => _unscaledDeltaTime;
-        public static float realtimeSinceStartup => _realtime;
         internal static void BeginFrame(float dt)
         {
             _unscaledDeltaTime = dt;
-            _realtime += dt;
             _deltaTime = dt * timeScale;
             _time += _deltaTime;
         }
         internal static void Reset()
         {
-            _time = _deltaTime = _unscaledDeltaTime = _realtime = fixedTime = 0;
+            _time = _deltaTime = _unscaledDeltaTime = fixedTime = 0;
             timeScale = 1f; fixedDeltaTime = 0.02f; frameCount = 0;
         }
     }

@@ -41,7 +41,6 @@ namespace UnityEngine
 
         // ----- scenes and start -----
         public static void AddScene(string name, Action build) => _scenes[name] = build;
-        public static bool HasScene(string name) => _scenes.ContainsKey(name);
 
         public static void Boot(string firstScene)
         {
@@ -342,10 +341,6 @@ namespace UnityEngine
             return co;
         }
         internal static void StopCoroutine(Coroutine co) { if (co != null) { co.done = true; _coroutines.Remove(co); } }
-        internal static void StopCoroutine(MonoBehaviour mb, IEnumerator routine)
-        {
-            foreach (var co in _coroutines.Where(c => c.owner == mb && c.stack.Contains(routine)).ToArray()) StopCoroutine(co);
-        }
         internal static void StopAllCoroutines(MonoBehaviour mb)
         {
             foreach (var co in _coroutines.Where(c => c.owner == mb).ToArray()) StopCoroutine(co);
@@ -362,10 +357,7 @@ namespace UnityEngine
                 if (!more) { co.stack.Pop(); continue; }
                 switch (top.Current)
                 {
-                    case CustomYieldInstruction cy: co.waitCustom = cy; return;
                     case IEnumerator nested: co.stack.Push(nested); continue;
-                    case WaitForSecondsRealtime wr: co.waitUntilRealtime = Time.realtimeSinceStartup + wr.seconds; return;
-                    case WaitForSeconds w: co.waitUntil = Time.time + w.seconds; return;
                     case Coroutine other: co.waitFor = other; return;
                     default: return;
                 }
@@ -378,10 +370,8 @@ namespace UnityEngine
             foreach (var co in _coroutines.ToArray())
             {
                 if (co.done || co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) { _coroutines.Remove(co); continue; }
-                if (co.waitUntil > Time.time || co.waitUntilRealtime > Time.realtimeSinceStartup) continue;
                 if (co.waitFor != null && !co.waitFor.done) continue;
-                if (co.waitCustom != null && co.waitCustom.keepWaiting) continue;
-                co.waitFor = null; co.waitCustom = null; co.waitUntil = 0; co.waitUntilRealtime = 0;
+                co.waitFor = null;
                 Advance(co);
                 if (co.done) _coroutines.Remove(co);
             }
@@ -389,9 +379,6 @@ namespace UnityEngine
 
         internal static void Invoke(MonoBehaviour mb, string method, float delay, float repeat) =>
             _invokes.Add(new InvokeEntry { mb = mb, method = method, time = Time.time + delay, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour mb, string method) =>
-            _invokes.RemoveAll(i => i.mb == mb && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => _invokes.Any(i => i.mb == mb && i.method == method);
 
         static void RunInvokes()
         {
@@ -464,44 +451,11 @@ namespace UnityEngine
         public static void TapMouse(int button) => Input.Tap(KeyCode.Mouse0 + button);
     }
 
-    public class Coroutine : YieldInstruction
+    public class Coroutine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal float waitUntil, waitUntilRealtime;
         internal Coroutine waitFor;
-        internal CustomYieldInstruction waitCustom;
         internal bool done;
-    }
-    public class YieldInstruction { }
-    public class WaitForSeconds : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-    public class WaitForSecondsRealtime : WaitForSeconds
-    {
-        public WaitForSecondsRealtime(float time) : base(time) { }
-    }
-    public class WaitForEndOfFrame : YieldInstruction { }
-    public class WaitForFixedUpdate : YieldInstruction { }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitUntil(Func<bool> predicate) { _p = predicate; }
-        public override bool keepWaiting => !_p();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _p;
-        public WaitWhile(Func<bool> predicate) { _p = predicate; }
-        public override bool keepWaiting => _p();
     }
 }

@@ -79,7 +79,6 @@ namespace UnityEngine
     public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
     public enum Space { World, Self }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public sealed class GameObject : Object
     {
@@ -182,10 +181,6 @@ namespace UnityEngine
             return list.ToArray();
         }
         public bool CompareTag(string t) => tag == t;
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var c in components.OfType<MonoBehaviour>().ToArray()) Host.Send(c, method, value);
-        }
 
         public static GameObject Find(string name)
         {
@@ -244,7 +239,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
         public T[] GetComponentsInParent<T>() => gameObject.GetComponentsInParent<T>();
         public bool CompareTag(string t) => gameObject.tag == t;
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(method, value, options);
     }
 
     public class Behaviour : Component
@@ -267,20 +261,11 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) =>
             Host.StartCoroutine(this, (IEnumerator)Host.FindMethod(GetType(), methodName)?.Invoke(this, null));
-        public void StopCoroutine(Coroutine routine) => Host.StopCoroutine(routine);
-        public void StopCoroutine(IEnumerator routine) => Host.StopCoroutine(this, routine);
-        public void StopAllCoroutines() => Host.StopAllCoroutines(this);
         public void Invoke(string methodName, float time) => Host.Invoke(this, methodName, time, -1);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.Invoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Host.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => Host.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => Host.IsInvoking(this, methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
