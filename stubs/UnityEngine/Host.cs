@@ -230,7 +230,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.name) { tag = src.tag };
             go.activeSelfFlag = src.activeSelfFlag;
             map[src] = go;
             map[src.transform] = go.transform;
