@@ -11,27 +11,17 @@ namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
-    [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16,
-        FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-    }
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-
-    public class PhysicMaterial : Object { public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness; }
+    public enum RigidbodyInterpolation { Interpolate = 1 }
+    public enum CollisionDetectionMode { ContinuousDynamic = 2 }
+    [Flags] public enum CollisionFlags { Below = 4 }
 
     public abstract class Collider : Component
     {
         public bool enabled = true;
         public bool isTrigger;
-        public PhysicMaterial material, sharedMaterial;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         /// <summary>The world box the overlap and cast tests use.</summary>
         public abstract Bounds bounds { get; }
-        public Vector3 ClosestPoint(Vector3 p) => bounds.ClosestPoint(p);
         internal bool Live => enabled && !destroyed && gameObject.activeInHierarchy;
     }
 
@@ -72,19 +62,16 @@ namespace UnityEngine
     }
     public class MeshCollider : Collider
     {
-        public bool convex;
-        public Mesh sharedMesh;
         public override Bounds bounds =>
-            Renderer.WorldBox(transform, (sharedMesh ?? GetComponent<MeshFilter>()?.mesh)?.bounds ?? new Bounds(Vector3.zero, Vector3.one));
+            Renderer.WorldBox(transform, GetComponent<MeshFilter>()?.mesh?.bounds ?? new Bounds(Vector3.zero, Vector3.one));
     }
 
     public class CharacterController : Collider
     {
         public Vector3 center;
-        public float radius = 0.5f, height = 2f, slopeLimit = 45f, stepOffset = 0.3f, skinWidth = 0.08f, minMoveDistance;
+        public float radius = 0.5f, height = 2f;
         public Vector3 velocity { get; private set; }
         public bool isGrounded { get; private set; } = true;
-        public CollisionFlags collisionFlags { get; private set; }
         public override Bounds bounds
         {
             get
@@ -98,8 +85,7 @@ namespace UnityEngine
         {
             transform.position += motion;
             velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
-            collisionFlags = CollisionFlags.Below;
-            return collisionFlags;
+            return CollisionFlags.Below;
         }
         /// <summary>Moves by speed for this frame's time (no gravity: nothing here to land on).</summary>
         public bool SimpleMove(Vector3 speed)
@@ -113,25 +99,16 @@ namespace UnityEngine
     [Serializable]
     public struct WheelFrictionCurve
     {
-        public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness;
-    }
-    public struct WheelHit
-    {
-        public Vector3 point, normal, forwardDir, sidewaysDir;
-        public float force, forwardSlip, sidewaysSlip;
-        public Collider collider;
+        public float stiffness;
     }
     public class WheelCollider : Collider
     {
         public Vector3 center;
-        public float radius = 0.5f, suspensionDistance = 0.3f, mass = 20f, wheelDampingRate = 0.25f, forceAppPointDistance;
+        public float radius = 0.5f, mass = 20f;
         public float motorTorque, brakeTorque, steerAngle;
-        public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 0.4f, extremumValue = 1f, asymptoteSlip = 0.8f, asymptoteValue = 0.5f, stiffness = 1f };
-        public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 0.2f, extremumValue = 1f, asymptoteSlip = 0.5f, asymptoteValue = 0.75f, stiffness = 1f };
-        public JointSpring suspensionSpring;
-        public float rpm => attachedRigidbody == null ? 0f : Vector3.Dot(attachedRigidbody.velocity, transform.forward) / (2f * Mathf.PI * Mathf.Max(0.01f, radius)) * 60f;
+        public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { stiffness = 1f };
+        public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { stiffness = 1f };
         public bool isGrounded => true;
-        public bool GetGroundHit(out WheelHit hit) { hit = new WheelHit { point = transform.position + Vector3.down * radius, normal = Vector3.up, collider = this }; return false; }
         public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius));
         /// <summary>The wheel's transform pose, turned by the steer angle.</summary>
         public void GetWorldPose(out Vector3 pos, out Quaternion quat)
@@ -140,31 +117,24 @@ namespace UnityEngine
             quat = transform.rotation * Quaternion.Euler(0, steerAngle, 0);
         }
     }
-    public struct JointSpring { public float spring, damper, targetPosition; }
-    public struct SoftJointLimit { public float limit, bounciness, contactDistance; }
+    public struct SoftJointLimit { public float limit; }
 
     public class Joint : Component
     {
         public Rigidbody connectedBody;
-        public Vector3 anchor, axis = Vector3.right, connectedAnchor;
-        public bool autoConfigureConnectedAnchor = true, enableCollision, enablePreprocessing = true;
-        public float breakForce = float.PositiveInfinity, breakTorque = float.PositiveInfinity;
+        public Vector3 anchor, axis = Vector3.right;
     }
     public class CharacterJoint : Joint
     {
-        public Vector3 swingAxis = Vector3.up;
         public SoftJointLimit lowTwistLimit, highTwistLimit, swing1Limit, swing2Limit;
         public bool enableProjection;
     }
-    public class FixedJoint : Joint { }
-    public class HingeJoint : Joint { }
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity, centerOfMass, inertiaTensor = Vector3.one;
-        public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f, sleepThreshold = 0.005f;
-        public bool useGravity = true, isKinematic, detectCollisions = true, freezeRotation;
-        public RigidbodyConstraints constraints;
+        public Vector3 velocity, angularVelocity, centerOfMass;
+        public float mass = 1f, drag, angularDrag = 0.05f;
+        public bool useGravity = true, isKinematic;
         public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
         internal Vector3 force, torque;
@@ -181,49 +151,25 @@ namespace UnityEngine
             velocity += Change(f, mode, Mathf.Max(1e-4f, mass), Time.fixedDeltaTime);
         }
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
-        public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(f), mode);
         public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
         {
             if (isKinematic) return;
             angularVelocity += Change(t, mode, Mathf.Max(1e-4f, mass), Time.fixedDeltaTime);
         }
-        public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(t), mode);
         public void AddForceAtPosition(Vector3 f, Vector3 point, ForceMode mode = ForceMode.Force)
         {
             AddForce(f, mode);
             AddTorque(Vector3.Cross(point - worldCenterOfMass, f), mode);
         }
-        public void AddExplosionForce(float force, Vector3 pos, float radius, float upwards = 0f, ForceMode mode = ForceMode.Force)
-        {
-            var d = worldCenterOfMass - pos;
-            float m = d.magnitude;
-            if (radius > 0 && m > radius) return;
-            AddForce((d.normalized + Vector3.up * upwards).normalized * force * (radius > 0 ? 1f - m / radius : 1f), mode);
-        }
-        public void MovePosition(Vector3 p) => transform.position = p;
         public void MoveRotation(Quaternion r) => transform.rotation = r;
-        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
-        public Vector3 GetPointVelocity(Vector3 p) => velocity + Vector3.Cross(angularVelocity, p - worldCenterOfMass);
     }
 
-    public struct ContactPoint
-    {
-        public Vector3 point, normal;
-        public Collider thisCollider, otherCollider;
-    }
     public class Collision
     {
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody => collider?.attachedRigidbody;
         public GameObject gameObject => collider?.gameObject;
         public Transform transform => collider?.transform;
-        public Vector3 relativeVelocity { get; internal set; }
-        public Vector3 impulse { get; internal set; }
-        internal ContactPoint[] _contacts = new ContactPoint[0];
-        public ContactPoint[] contacts => _contacts;
-        public int contactCount => _contacts.Length;
-        public ContactPoint GetContact(int i) => _contacts[i];
     }
 
     public struct RaycastHit
@@ -240,8 +186,6 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         public static bool queriesHitTriggers = true;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
-        public const int IgnoreRaycastLayer = 4;
         static readonly Dictionary<(Collider, Collider), bool> _contacts = new Dictionary<(Collider, Collider), bool>();
 
         internal static void Reset() { _contacts.Clear(); gravity = new Vector3(0, -9.81f, 0); queriesHitTriggers = true; }
@@ -263,14 +207,10 @@ namespace UnityEngine
                 if (rb.useGravity) rb.velocity += gravity * dt;
                 if (rb.drag > 0) rb.velocity *= 1f / (1f + rb.drag * dt);
                 if (rb.angularDrag > 0) rb.angularVelocity *= 1f / (1f + rb.angularDrag * dt);
-                var c = rb.constraints;
                 var v = rb.velocity;
-                if ((c & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
-                if ((c & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
-                if ((c & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
                 rb.transform.position += v * dt;
                 var w = rb.angularVelocity;
-                if (!rb.freezeRotation && (c & RigidbodyConstraints.FreezeRotation) != RigidbodyConstraints.FreezeRotation && w.sqrMagnitude > 1e-10f)
+                if (w.sqrMagnitude > 1e-10f)
                     rb.transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * rb.transform.rotation;
             }
 
@@ -320,11 +260,8 @@ namespace UnityEngine
         }
         static void CollisionEnter(Collider a, Collider b)
         {
-            var va = a.attachedRigidbody?.velocity ?? Vector3.zero;
-            var vb = b.attachedRigidbody?.velocity ?? Vector3.zero;
-            var point = a.bounds.ClosestPoint(b.bounds.center);
-            Deliver(a, "OnCollisionEnter", new Collision { collider = b, relativeVelocity = vb - va, _contacts = new[] { new ContactPoint { point = point, thisCollider = a, otherCollider = b, normal = (a.bounds.center - b.bounds.center).normalized } } });
-            Deliver(b, "OnCollisionEnter", new Collision { collider = a, relativeVelocity = va - vb, _contacts = new[] { new ContactPoint { point = point, thisCollider = b, otherCollider = a, normal = (b.bounds.center - a.bounds.center).normalized } } });
+            Deliver(a, "OnCollisionEnter", new Collision { collider = b });
+            Deliver(b, "OnCollisionEnter", new Collision { collider = a });
         }
 
         // ----- queries -----
@@ -386,8 +323,6 @@ namespace UnityEngine
         }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
             Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Cast(origin, direction, Vector3.zero, maxDistance, queryTriggerInteraction, false).ToArray();
 
         static int Fill(List<RaycastHit> hits, RaycastHit[] results)
         {
@@ -414,8 +349,5 @@ namespace UnityEngine
             hitInfo = hits.FirstOrDefault();
             return hits.Count > 0;
         }
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
-            LiveColliders().Where(c => (!c.isTrigger || HitsTriggers(q)) && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
     }
 }
