@@ -300,7 +300,6 @@ namespace UnityEngine
             var s = lossyScale;
             return new Vector3(s.x != 0 ? local.x / s.x : 0, s.y != 0 ? local.y / s.y : 0, s.z != 0 ? local.z / s.z : 0);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformVector(Vector3 v)
         {
             var local = Quaternion.Inverse(rotation) * v; var s = lossyScale;
