@@ -13,7 +13,7 @@ namespace TMPro
         BottomRight = 1028
     }
 
-    public abstract class TMP_Text : MaskableGraphic
+    public abstract class TMP_Text : Graphic
     {
         public string text = "";
         public float fontSize = 36f;

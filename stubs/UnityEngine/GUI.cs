@@ -71,7 +71,7 @@ namespace UnityEngine
     public static class GUI
     {
         public static Color color = Color.white;
-        public static GUISkin skin { get; set; } = new GUISkin();
+        public static GUISkin skin { get; } = new GUISkin();
         public static void Label(Rect r, string text, GUIStyle style) => Host.GuiLabels.Add(text ?? "");
         public static void Label(Rect r, GUIContent content, GUIStyle style) => Host.GuiLabels.Add(content?.text ?? "");
         public static void DrawTexture(Rect r, Texture t) { }

@@ -108,7 +108,6 @@ namespace UnityEngine
         public float motorTorque, brakeTorque, steerAngle;
         public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { stiffness = 1f };
         public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { stiffness = 1f };
-        public bool isGrounded => true;
         public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius));
         /// <summary>The wheel's transform pose, turned by the steer angle.</summary>
         public void GetWorldPose(out Vector3 pos, out Quaternion quat)
@@ -138,8 +137,8 @@ namespace UnityEngine
         public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
         internal Vector3 force, torque;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public Vector3 position => transform.position;
+        public Quaternion rotation => transform.rotation;
         public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
 
         static Vector3 Change(Vector3 f, ForceMode mode, float mass, float dt) =>

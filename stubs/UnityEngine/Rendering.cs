@@ -33,7 +33,6 @@ namespace UnityEngine
         public Shader shader;
         public int renderQueue = 2000;
         public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
-        public Material(Material source) { shader = source.shader; name = source.name; color = source.color; renderQueue = source.renderQueue; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string n, Color c) => _props[n] = c;
         public Color GetColor(string n) => _props.TryGetValue(n, out var v) ? (Color)v : Color.white;
@@ -135,15 +134,11 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int frequency { get; private set; } = 44100;
-        public int channels { get; private set; } = 1;
         /// <summary>A clip whose length is read from a WAV header (byte rate and data size).</summary>
         internal static AudioClip FromWav(string name, byte[] data)
         {
             var clip = new AudioClip { name = name };
             if (data.Length < 44) return clip;
-            clip.channels = BitConverter.ToInt16(data, 22);
-            clip.frequency = BitConverter.ToInt32(data, 24);
             int byteRate = BitConverter.ToInt32(data, 28);
             int pos = 12, size = 0;
             while (pos + 8 <= data.Length)
@@ -157,7 +152,7 @@ namespace UnityEngine
             return clip;
         }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, length = lengthSamples / (float)frequency, channels = channels, frequency = frequency };
+            new AudioClip { name = name, length = lengthSamples / (float)frequency };
     }
     public class AudioSource : Behaviour
     {

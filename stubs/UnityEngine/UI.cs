@@ -63,9 +63,8 @@ namespace UnityEngine.UI
             go.components[0] = rt;
         }
     }
-    public abstract class MaskableGraphic : Graphic { }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public enum Type { Simple }
         public Sprite sprite;
@@ -73,7 +72,7 @@ namespace UnityEngine.UI
         public bool preserveAspect;
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
         public int fontSize = 14;
