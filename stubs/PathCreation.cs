@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace PathCreation
 {
-    public enum EndOfPathInstruction { Loop, Reverse, Stop }
+    public enum EndOfPathInstruction { Loop }
 
     /// <summary>A polyline through world points; distances are measured along it.</summary>
     public class VertexPath
@@ -32,7 +32,6 @@ namespace PathCreation
             switch (end)
             {
                 case EndOfPathInstruction.Loop: d %= length; return d < 0 ? d + length : d;
-                case EndOfPathInstruction.Reverse: return Mathf.PingPong(d, length);
                 default: return Mathf.Clamp(d, 0, length);
             }
         }
@@ -85,7 +84,6 @@ namespace PathCreation.Examples
     public class PathFollower : MonoBehaviour
     {
         public PathCreator pathCreator;
-        public EndOfPathInstruction endOfPathInstruction;
         public float speed = 5;
         public float distanceTravelled;
         public bool npc;
@@ -98,8 +96,8 @@ namespace PathCreation.Examples
         {
             if (pathCreator == null || pathCreator.path == null || IsStopped) return;
             distanceTravelled += speed * Time.deltaTime;
-            transform.position = pathCreator.path.GetPointAtDistance(distanceTravelled, endOfPathInstruction);
-            transform.rotation = pathCreator.path.GetRotationAtDistance(distanceTravelled, endOfPathInstruction);
+            transform.position = pathCreator.path.GetPointAtDistance(distanceTravelled, EndOfPathInstruction.Loop);
+            transform.rotation = pathCreator.path.GetRotationAtDistance(distanceTravelled, EndOfPathInstruction.Loop);
         }
     }
 }

@@ -285,7 +285,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static Scene GetActiveScene() => Host.ActiveScene;
         public static void LoadScene(string name) => Host.RequestScene(name);
-        public static void LoadScene(string name, LoadSceneMode mode) => Host.RequestScene(name);
         internal static void RaiseLoaded(Scene s) => sceneLoaded?.Invoke(s, LoadSceneMode.Single);
         internal static void ClearHandlers() => sceneLoaded = null;
     }

@@ -37,7 +37,7 @@ namespace UnityEngine
         public static bool EchoLog = true;
         public static bool QuitRequested { get; internal set; }
 
-        class InvokeEntry { public MonoBehaviour mb; public string method; public float time, repeat; }
+        class InvokeEntry { public MonoBehaviour mb; public string method; public float time; }
 
         // ----- scenes and start -----
         public static void AddScene(string name, Action build) => _scenes[name] = build;
@@ -377,8 +377,8 @@ namespace UnityEngine
             }
         }
 
-        internal static void Invoke(MonoBehaviour mb, string method, float delay, float repeat) =>
-            _invokes.Add(new InvokeEntry { mb = mb, method = method, time = Time.time + delay, repeat = repeat });
+        internal static void Invoke(MonoBehaviour mb, string method, float delay) =>
+            _invokes.Add(new InvokeEntry { mb = mb, method = method, time = Time.time + delay });
 
         static void RunInvokes()
         {
@@ -386,7 +386,7 @@ namespace UnityEngine
             {
                 if (inv.mb.destroyed) { _invokes.Remove(inv); continue; }
                 if (inv.time > Time.time || !inv.mb.isActiveAndEnabled) continue;
-                if (inv.repeat > 0) inv.time += inv.repeat; else _invokes.Remove(inv);
+                _invokes.Remove(inv);
                 Send(inv.mb, inv.method);
             }
         }

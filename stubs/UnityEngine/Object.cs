@@ -238,7 +238,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) =>
             Host.StartCoroutine(this, (IEnumerator)Host.FindMethod(GetType(), methodName)?.Invoke(this, null));
-        public void Invoke(string methodName, float time) => Host.Invoke(this, methodName, time, -1);
+        public void Invoke(string methodName, float time) => Host.Invoke(this, methodName, time);
     }
 
     public class Transform : Component, IEnumerable

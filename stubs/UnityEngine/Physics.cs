@@ -320,8 +320,6 @@ namespace UnityEngine
             hitInfo = hits.FirstOrDefault();
             return hits.Count > 0;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(origin, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
 
         static int Fill(List<RaycastHit> hits, RaycastHit[] results)
         {
@@ -337,16 +335,8 @@ namespace UnityEngine
                 box.Encapsulate(orientation * new Vector3((i & 1) == 0 ? -halfExtents.x : halfExtents.x, (i & 2) == 0 ? -halfExtents.y : halfExtents.y, (i & 4) == 0 ? -halfExtents.z : halfExtents.z));
             return Fill(Cast(center, direction, box.extents, maxDistance, queryTriggerInteraction, true), results);
         }
-        public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results) =>
-            BoxCastNonAlloc(center, halfExtents, direction, results, Quaternion.identity);
         /// <summary>A sphere swept along direction; colliders it overlaps at the start count at distance 0.</summary>
         public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
             Fill(Cast(origin, direction, Vector3.one * radius, maxDistance, queryTriggerInteraction, true), results);
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var hits = Cast(origin, direction, Vector3.one * radius, maxDistance, queryTriggerInteraction, false);
-            hitInfo = hits.FirstOrDefault();
-            return hits.Count > 0;
-        }
     }
 }

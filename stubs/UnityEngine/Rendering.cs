@@ -107,7 +107,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
-        public static Camera current => main;
         public float aspect => pixelWidth / (float)pixelHeight;
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
@@ -173,10 +172,7 @@ namespace UnityEngine
         public float time { get => _playStart < 0 || _clip == null ? 0 : (Time.time - _playStart) % Mathf.Max(0.0001f, _clip.length); set => _playStart = Time.time - value; }
         public void Play() { _playStart = Time.time; }
         public void Stop() { _playStart = -1; }
-        public void Pause() { }
-        public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
     }
 }
