@@ -23,7 +23,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> _params = new Dictionary<string, object>();
         public Avatar avatar;
         public RuntimeAnimatorController runtimeAnimatorController;
-        public float speed = 1f;
         public bool isHuman => avatar != null && avatar.isHuman;
         public void SetFloat(string n, float v) => _params[n] = v;
         public float GetFloat(string n) => _params.TryGetValue(n, out var v) ? (float)v : 0f;

@@ -114,7 +114,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static bool isPlaying => true;
         public static void Quit() => Host.QuitRequested = true;
     }
 

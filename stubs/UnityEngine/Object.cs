@@ -89,7 +89,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy
         {
@@ -100,7 +99,6 @@ namespace UnityEngine
                 return p == null || p.gameObject.activeInHierarchy;
             }
         }
-        public SceneManagement.Scene scene => Host.ActiveScene;
 
         public void SetActive(bool value)
         {

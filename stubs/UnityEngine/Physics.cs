@@ -137,8 +137,6 @@ namespace UnityEngine
         public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
         internal Vector3 force, torque;
-        public Vector3 position => transform.position;
-        public Quaternion rotation => transform.rotation;
         public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
 
         static Vector3 Change(Vector3 f, ForceMode mode, float mass, float dt) =>
@@ -167,7 +165,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody => collider?.attachedRigidbody;
-        public GameObject gameObject => collider?.gameObject;
         public Transform transform => collider?.transform;
     }
 

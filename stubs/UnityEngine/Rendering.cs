@@ -106,7 +106,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
         public float aspect => pixelWidth / (float)pixelHeight;
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
@@ -169,7 +168,6 @@ namespace UnityEngine
                 return loop || Time.time - _playStart < _clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch));
             }
         }
-        public float time { get => _playStart < 0 || _clip == null ? 0 : (Time.time - _playStart) % Mathf.Max(0.0001f, _clip.length); set => _playStart = Time.time - value; }
         public void Play() { _playStart = Time.time; }
         public void Stop() { _playStart = -1; }
         public void PlayOneShot(AudioClip c, float volumeScale) { }

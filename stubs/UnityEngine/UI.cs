@@ -75,9 +75,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
-        public FontStyle fontStyle;
-        public TextAnchor alignment;
     }
 
     public struct ColorBlock
