@@ -25,8 +25,6 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         public bool isHuman => avatar != null && avatar.isHuman;
         public void SetFloat(string n, float v) => _params[n] = v;
-        public float GetFloat(string n) => _params.TryGetValue(n, out var v) ? (float)v : 0f;
-        public void Play(string state) { _params["state"] = state; }
         public Transform GetBoneTransform(HumanBodyBones bone)
         {
             if (!isHuman) return null;

@@ -17,7 +17,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
         static readonly List<(Object obj, float time)> _destroys = new List<(Object, float)>();
         static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly List<GameObject> _pendingAwake = new List<GameObject>();
         static int _deferAwake;
@@ -37,7 +36,6 @@ namespace UnityEngine
         public static bool EchoLog = true;
         public static bool QuitRequested { get; internal set; }
 
-        class InvokeEntry { public MonoBehaviour mb; public string method; public float time; }
 
         // ----- scenes and start -----
         public static void AddScene(string name, Action build) => _scenes[name] = build;
@@ -62,7 +60,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in _objects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
-            _objects.Clear(); _destroys.Clear(); _coroutines.Clear(); _invokes.Clear(); _pendingAwake.Clear();
+            _objects.Clear(); _destroys.Clear(); _coroutines.Clear(); _pendingAwake.Clear();
             _pendingScene = null; _fixedAccumulator = 0; _deferAwake = 0;
             ActiveScene = new Scene("");
             GuiLabels.Clear(); Log.Clear(); Errors.Clear(); QuitRequested = false;
@@ -197,7 +195,6 @@ namespace UnityEngine
                 if (active && mb.enabled) Send(mb, "OnDisable");
                 if (mb.awoken) Send(mb, "OnDestroy");
                 StopAllCoroutines(mb);
-                _invokes.RemoveAll(i => i.mb == mb);
             }
             c.destroyed = true;
         }
@@ -330,7 +327,7 @@ namespace UnityEngine
             }
         }
 
-        // ----- coroutines and invokes -----
+        // ----- coroutines -----
         internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             var co = new Coroutine { owner = mb };
@@ -377,20 +374,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Invoke(MonoBehaviour mb, string method, float delay) =>
-            _invokes.Add(new InvokeEntry { mb = mb, method = method, time = Time.time + delay });
-
-        static void RunInvokes()
-        {
-            foreach (var inv in _invokes.ToArray())
-            {
-                if (inv.mb.destroyed) { _invokes.Remove(inv); continue; }
-                if (inv.time > Time.time || !inv.mb.isActiveAndEnabled) continue;
-                _invokes.Remove(inv);
-                Send(inv.mb, inv.method);
-            }
-        }
-
         // ----- frames -----
         static IEnumerable<MonoBehaviour> Live() =>
             _objects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(m => !m.destroyed).ToArray();
@@ -418,7 +401,6 @@ namespace UnityEngine
             foreach (var mb in Live())
                 if (!mb.started && mb.isActiveAndEnabled) { mb.started = true; Send(mb, "Start"); }
             ForEachRunning("Update");
-            RunInvokes();
             RunCoroutines();
             ForEachRunning("LateUpdate");
             GuiLabels.Clear();

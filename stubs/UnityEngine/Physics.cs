@@ -147,7 +147,6 @@ namespace UnityEngine
             if (isKinematic) return;
             velocity += Change(f, mode, Mathf.Max(1e-4f, mass), Time.fixedDeltaTime);
         }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
         public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
         {
             if (isKinematic) return;

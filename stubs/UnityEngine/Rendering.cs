@@ -39,7 +39,6 @@ namespace UnityEngine
         public void SetFloat(string n, float f) => _props[n] = f;
         public float GetFloat(string n) => _props.TryGetValue(n, out var v) ? Convert.ToSingle(v) : 0f;
         public void SetInt(string n, int i) => _props[n] = (float)i;
-        public int GetInt(string n) => (int)GetFloat(n);
         public void EnableKeyword(string k) => _keywords.Add(k);
     }
 
