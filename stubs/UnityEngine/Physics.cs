@@ -104,7 +104,7 @@ namespace UnityEngine
     public class WheelCollider : Collider
     {
         public Vector3 center;
-        public float radius = 0.5f, mass = 20f;
+        public float radius = 0.5f;
         public float motorTorque, brakeTorque, steerAngle;
         public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { stiffness = 1f };
         public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { stiffness = 1f };
@@ -121,7 +121,7 @@ namespace UnityEngine
     public class Joint : Component
     {
         public Rigidbody connectedBody;
-        public Vector3 anchor, axis = Vector3.right;
+        public Vector3 axis = Vector3.right;
     }
     public class CharacterJoint : Joint
     {

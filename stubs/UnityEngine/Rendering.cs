@@ -37,7 +37,6 @@ namespace UnityEngine
         public void SetColor(string n, Color c) => _props[n] = c;
         public Color GetColor(string n) => _props.TryGetValue(n, out var v) ? (Color)v : Color.white;
         public void SetFloat(string n, float f) => _props[n] = f;
-        public float GetFloat(string n) => _props.TryGetValue(n, out var v) ? Convert.ToSingle(v) : 0f;
         public void SetInt(string n, int i) => _props[n] = (float)i;
         public void EnableKeyword(string k) => _keywords.Add(k);
     }
