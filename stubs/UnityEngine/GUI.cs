@@ -3,8 +3,8 @@
 // size. Not the engine's code.
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, MiddleCenter = 4, MiddleRight, LowerRight = 8 }
-    public enum FontStyle { Normal, Bold, BoldAndItalic = 3 }
+    public enum TextAnchor { MiddleCenter = 4, MiddleRight, LowerRight = 8 }
+    public enum FontStyle { Bold = 1, BoldAndItalic = 3 }
 
     public class GUIStyleState
     {

@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
     public enum RigidbodyInterpolation { Interpolate = 1 }
     public enum CollisionDetectionMode { ContinuousDynamic = 2 }
