@@ -68,7 +68,7 @@ namespace UnityEngine
         }
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum PrimitiveType { Sphere, Cylinder = 2, Cube }
     public enum Space { World, Self }
 
     public sealed class GameObject : Object
@@ -184,10 +184,7 @@ namespace UnityEngine
             switch (type)
             {
                 case PrimitiveType.Sphere: go.AddComponent<SphereCollider>(); break;
-                case PrimitiveType.Capsule:
                 case PrimitiveType.Cylinder: go.AddComponent<CapsuleCollider>(); break;
-                case PrimitiveType.Plane:
-                case PrimitiveType.Quad: go.AddComponent<MeshCollider>(); break;
                 default: go.AddComponent<BoxCollider>(); break;
             }
             return go;

@@ -60,11 +60,6 @@ namespace UnityEngine
             }
         }
     }
-    public class MeshCollider : Collider
-    {
-        public override Bounds bounds =>
-            Renderer.WorldBox(transform, GetComponent<MeshFilter>()?.mesh?.bounds ?? new Bounds(Vector3.zero, Vector3.one));
-    }
 
     public class CharacterController : Collider
     {

@@ -45,9 +45,7 @@ namespace UnityEngine
     {
         internal PrimitiveType primitive = PrimitiveType.Cube;
         /// <summary>Local box of the mesh: the unit primitive's.</summary>
-        public Bounds bounds => primitive == PrimitiveType.Plane ? new Bounds(Vector3.zero, new Vector3(10, 0, 10))
-            : primitive == PrimitiveType.Quad ? new Bounds(Vector3.zero, new Vector3(1, 1, 0))
-            : primitive == PrimitiveType.Capsule || primitive == PrimitiveType.Cylinder ? new Bounds(Vector3.zero, new Vector3(1, 2, 1))
+        public Bounds bounds => primitive == PrimitiveType.Cylinder ? new Bounds(Vector3.zero, new Vector3(1, 2, 1))
             : new Bounds(Vector3.zero, Vector3.one);
     }
     public class MeshFilter : Component
