@@ -288,7 +288,6 @@ public class CombatTests : GameTest
     [Fact]
     public void CityEventsComeWhenTheirTimersDo()
     {
-        Random.InitState(67);
         Arena();
         new GameObject("Hud").AddComponent<Cp67Hud>();
         new GameObject("CityLife").AddComponent<Cp67CityLife>();

@@ -17,6 +17,7 @@ public abstract class GameTest : IDisposable
     {
         Host.EchoLog = false;
         Host.Reset();
+        UnityEngine.Random.InitState(67);
         PlayerPrefs.DeleteAll();
         var game = typeof(main_menu).Assembly;
         if (_statics == null)

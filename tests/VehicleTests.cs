@@ -146,7 +146,6 @@ public class VehicleTests : GameTest
     static Cp67TrafficSetup.PathEntry _roadA, _roadB, _walk;
     static GameObject TrafficScene(int cars, int peds)
     {
-        Random.InitState(67);
         Scenes.Ground();
         var player = Scenes.Player(Vector3.zero);
         new GameObject("SYMETIA_Systems").AddComponent<Cp67Hud>();
