@@ -214,7 +214,6 @@ namespace UnityEngine
         static Object FromFile(string file, Type type)
         {
             var ext = Path.GetExtension(file).ToLowerInvariant();
-            if (type == typeof(Object)) type = ext == ".wav" ? typeof(AudioClip) : ext == ".png" ? typeof(Sprite) : typeof(GameObject);
             if (_cache.TryGetValue((file, type), out var cached) && cached) return cached;
             var name = Path.GetFileNameWithoutExtension(file);
             Object made = null;
@@ -236,12 +235,11 @@ namespace UnityEngine
                 if (ext != ".wav") return null;
                 made = AudioClip.FromWav(name, File.ReadAllBytes(file));
             }
-            else if (type == typeof(Sprite) || type == typeof(Texture2D) || type == typeof(Texture))
+            else if (type == typeof(Sprite))
             {
                 if (ext == ".wav") return null;
-                made = type == typeof(Sprite) ? (Object)new Sprite { name = name } : new Texture2D(2, 2) { name = name };
+                made = new Sprite { name = name };
             }
-            else if (type == typeof(Material)) made = new Material((Shader)null) { name = name };
             else return null;
             _cache[(file, type)] = made;
             return made;
