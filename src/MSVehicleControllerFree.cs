@@ -38,6 +38,7 @@ public class MSVehicleControllerFree : MonoBehaviour
     private float _throttle;                  // -1..1
     private float _steer;                     // -1..1
     private bool _handbrake;
+    private GameObject _driver;               // игрок, выключенный на время поездки
 
     #endregion
 
@@ -208,6 +209,23 @@ public class MSVehicleControllerFree : MonoBehaviour
 
     private void Update()
     {
+        // E у двери (doorPosition[0]) — сесть; E в машине — выйти к двери
+        if (Input.GetKeyDown(KeyCode.E) && !disableVehicle)
+        {
+            GameObject player = GameObject.FindWithTag("Player");
+            if (isInsideTheCar)
+            {
+                ExitTheVehicle();
+                _driver.transform.position = doorPosition[0].transform.position;
+                _driver.SetActive(true);
+            }
+            else if (player != null && Vector3.Distance(player.transform.position, doorPosition[0].transform.position) < 2.5f)
+            {
+                _driver = player;
+                player.SetActive(false);
+                EnterInVehicle();
+            }
+        }
         if (!isInsideTheCar || disableVehicle) return;
 
         _throttle = Input.GetAxis("Vertical");

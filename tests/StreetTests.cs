@@ -204,12 +204,11 @@ public class StreetTests : GameTest
     {
         SceneManager.LoadScene("NewController");
         Host.Step();
-        Go("Player").SetActive(false);
+        var player = Go("Player");
         new GameObject("HitDetector").AddComponent<hit_detector>();
         var car = new GameObject("PlayerCar") { tag = "car" };
         car.transform.position = new Vector3(0, 0.5f, 40);
         var rb = car.AddComponent<Rigidbody>();
-        rb.useGravity = false; // no wheel contact in the stand-in
         car.AddComponent<BoxCollider>().size = new Vector3(2, 1.4f, 4);
         new GameObject("LADA_body").transform.SetParent(car.transform, false);
         foreach (var x in new[] { -0.8f, 0.8f })
@@ -229,7 +228,12 @@ public class StreetTests : GameTest
         Assert.False(ms.lights.activeSelf);
         Assert.True(hint.text.activeSelf);
 
-        ms.EnterInVehicle();
+        player.transform.position = new Vector3(0, 0, 30);
+        Key(KeyCode.E);
+        Assert.False(ms.isInsideTheCar);
+        player.transform.position = new Vector3(-1.6f, 0, 40);
+        Key(KeyCode.E);
+        Assert.False(player.activeSelf);
         Host.SetAxis("Vertical", 1);
         Host.SetAxis("Horizontal", -1);
         Host.Press(KeyCode.Space);
@@ -260,7 +264,10 @@ public class StreetTests : GameTest
         Assert.Equal(new Vector3(20, 0, 20), Go("Car1").transform.position);
         Assert.False(hint.text.activeSelf);
 
-        ms.ExitTheVehicle();
+        Key(KeyCode.E);
+        Assert.True(player.activeSelf);
+        Assert.Equal(ms.doorPosition[0].transform.position, player.transform.position);
+        Host.SetAxis("Vertical", 0);
         Host.Run(0.1f);
         Assert.Equal(0f, wheels[1].motorTorque);
         Assert.Equal(1280f, wheels[1].brakeTorque, 3);
