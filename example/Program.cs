@@ -47,7 +47,7 @@ public static class Program
             case "wait": Host.Run(Num(a[1])); break;
             case "key": Host.Tap(a[1]); Host.Step(); break;
             case "hold": Host.Press(a[1]); Host.Run(Num(a[2])); Host.Release(a[1]); Host.Step(); break;
-            case "axis": Host.SetAxis(a[1], Num(a[2])); Host.Step(); break;
+            case "axis": Host.SetAxis(string.Join(" ", a.Skip(1).Take(a.Length - 2)), Num(a[a.Length - 1])); Host.Step(); break;
             case "click":
                 var b = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(x => x.name == a[1]);
                 if (b == null) throw new ArgumentException("no active button " + a[1]);

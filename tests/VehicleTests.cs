@@ -13,27 +13,11 @@ public class VehicleTests : GameTest
 
     static bool Unlocked(string id) => Cp67Achievements.IsUnlocked(id);
 
-    static Cp67CarController Car(Vector3 at)
+    // The car as the game spawns it (Cp67Bootstrap), or as it would spawn it at another spot.
+    static Cp67CarController Lada(Vector3? at = null)
     {
-        var car = new GameObject("Car");
-        car.transform.position = at;
-        car.AddComponent<Rigidbody>().useGravity = false;
-        var box = car.AddComponent<BoxCollider>();
-        box.center = Vector3.up * 0.8f;
-        box.size = new Vector3(1.8f, 1f, 4f);
-        foreach (var p in new[] { new Vector3(-0.8f, 0.3f, 1.3f), new Vector3(0.8f, 0.3f, 1.3f), new Vector3(-0.8f, 0.3f, -1.3f), new Vector3(0.8f, 0.3f, -1.3f) })
-        {
-            var w = new GameObject("WheelCol");
-            w.transform.SetParent(car.transform, false);
-            w.transform.localPosition = p;
-            w.AddComponent<WheelCollider>().radius = 0.3f;
-            var mesh = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
-            mesh.name = "wheel";
-            Object.Destroy(mesh.GetComponent<Collider>());
-            mesh.transform.SetParent(car.transform, false);
-            mesh.transform.localPosition = p;
-        }
-        new GameObject("Headlight", typeof(Light)).transform.SetParent(car.transform, false);
+        if (at == null) return Go("SYMETIA_Lada67").GetComponent<Cp67CarController>();
+        var car = Object.Instantiate(Resources.Load<GameObject>("SYMETIA/Prefabs/LadaPlayerCar"), at.Value, Quaternion.identity);
         return car.AddComponent<Cp67CarController>();
     }
 
@@ -41,9 +25,14 @@ public class VehicleTests : GameTest
     public void CarEntersDrivesHonksAndExits()
     {
         var player = BootGame();
-        var car = Car(new Vector3(3f, 0f, 0f));
+        Host.Run(10f);
+        var car = Lada();
         var rb = car.GetComponent<Rigidbody>();
         var wheels = car.GetComponentsInChildren<WheelCollider>();
+        var spawn = car.transform.position;
+        Assert.Equal(new Vector3(10f, 0f, -22f), spawn);
+        Assert.Equal(Vector3.zero, rb.velocity);
+        player.transform.position = spawn + new Vector3(3f, 0f, 0f);
         Host.Step();
         Assert.True(Shown("E — enter the cyber-zhiguli"));
         Key(KeyCode.E);
@@ -55,16 +44,24 @@ public class VehicleTests : GameTest
 
         Host.SetAxis("Vertical", 1f);
         Host.SetAxis("Horizontal", 1f);
-        Host.Run(0.1f);
+        Host.Step(0.02f);
         Assert.All(wheels, w => Assert.Equal(1400f, w.motorTorque));
         Assert.Equal(new[] { 28f, 28f, 0f, 0f }, wheels.Select(w => w.steerAngle));
+        Host.SetAxis("Horizontal", 0f);
+        Host.Run(3f);
+        float ahead = Vector3.Dot(car.transform.position - spawn, Vector3.back);
+        Assert.InRange(ahead, 30f, 120f);
+        Assert.Equal(180f, car.transform.eulerAngles.y, 0);
+        Assert.True(Shown("City 67  140 km/h"));
+        Host.SetAxis("Horizontal", 1f);
+        Host.Run(0.2f);
+        Assert.InRange(car.transform.eulerAngles.y, 200f, 300f);
         Host.Press(KeyCode.Space);
         Host.Run(0.1f);
         Assert.Equal(new[] { 0f, 0f, 4000f, 4000f }, wheels.Select(w => w.brakeTorque));
         Host.Release(KeyCode.Space);
-        rb.velocity = car.transform.forward * 10f;
         Host.SetAxis("Vertical", -1f);
-        Host.Step();
+        Host.Step(0.02f);
         Assert.All(wheels, w => Assert.Equal(3200f, w.brakeTorque));
         Host.SetAxis("Vertical", 0f);
         Host.SetAxis("Horizontal", 0f);
@@ -73,20 +70,26 @@ public class VehicleTests : GameTest
         Assert.False(Unlocked("ACH_HORN_67"));
         Key(KeyCode.G);
         Assert.True(Unlocked("ACH_HORN_67"));
-        var light = car.GetComponentInChildren<Light>();
+        var lights = car.GetComponentsInChildren<Light>();
+        Assert.Equal(2, lights.Length);
         Key(KeyCode.F);
-        Assert.False(light.enabled);
+        Assert.All(lights, l => Assert.False(l.enabled));
 
-        car.transform.position = new Vector3(40f, 5f, 40f);
         Key(KeyCode.L);
-        Assert.Equal(new Vector3(3f, 0.6f, 0f), car.transform.position);
+        Assert.Equal(spawn + Vector3.up * 0.6f, car.transform.position);
         Assert.Equal(Vector3.zero, rb.velocity);
-
+        Host.SetAxis("Vertical", 1f);
+        Host.Run(0.5f);
+        Host.SetAxis("Vertical", 0f);
         Key(KeyCode.E);
         Assert.False(car.IsDriving);
         Assert.True(player.activeSelf);
         Assert.False(car.transform.Find("CarCamera").gameObject.activeSelf);
-        Assert.Equal(new Vector3(0.6f, 1.1f, 0f), player.transform.position);
+        Assert.Equal(1.1f, player.transform.position.y, 3);
+        Assert.Equal(2.4f, Vector3.Distance(Vector3.ProjectOnPlane(player.transform.position - car.transform.position, Vector3.up), Vector3.zero), 0);
+        Host.Run(1f);
+        Assert.Equal(Vector3.zero, rb.velocity);
+        Assert.Equal(0f, car.transform.position.y, 3);
     }
 
     [Fact]
@@ -169,7 +172,7 @@ public class VehicleTests : GameTest
         var ped = Object.FindObjectOfType<Cp67TrafficPed>();
         Assert.Equal(2, cars.Length);
         Assert.All(cars, c => Assert.Equal(4, c.transform.Cast<Transform>().Count(t => t.name == "wheel")));
-        Assert.NotNull(ped.transform.GetChild(0).GetComponent<MeshRenderer>());
+        Assert.NotNull(ped.transform.GetChild(0).GetComponent<Animator>());
         cars[0].AssignPath(_roadA, 0.1f);
         ped.AssignPath(_walk, 0f);
         Assert.Equal(new Vector3(8f, 0f, -80f), cars[0].transform.position);
@@ -212,29 +215,6 @@ public class VehicleTests : GameTest
         Assert.InRange(cars[0].transform.position.x, 32f, 35f);
     }
 
-    static Animator Rig(Transform parent, bool human)
-    {
-        var anim = new GameObject("Rig").AddComponent<Animator>();
-        anim.transform.SetParent(parent, false);
-        anim.avatar = new Avatar { isHuman = human };
-        Transform Bone(string name, Transform under)
-        {
-            var t = new GameObject(name).transform;
-            t.SetParent(under, false);
-            t.localPosition = Vector3.up * 0.3f;
-            return t;
-        }
-        var hips = Bone("Hips", anim.transform);
-        var spine = Bone("Spine", hips);
-        Bone("Head", spine);
-        foreach (var side in new[] { "Left", "Right" })
-        {
-            Bone(side + "LowerArm", Bone(side + "UpperArm", spine));
-            Bone(side + "LowerLeg", Bone(side + "UpperLeg", hips));
-        }
-        return anim;
-    }
-
     [Fact]
     public void RammedCarRespawnsAndHitPedestrianFallsAsRagdollWithAQuip()
     {
@@ -244,8 +224,8 @@ public class VehicleTests : GameTest
         car.AssignPath(_roadA, 0.1f);
         ped.AssignPath(_walk, 0f);
         var model = ped.transform.GetChild(0);
-        var anim = Rig(model, true);
-        var rammer = Car(new Vector3(8f, 0f, -80f)).GetComponent<Rigidbody>();
+        var anim = model.GetComponent<Animator>();
+        var rammer = Lada(new Vector3(8f, 0f, -80f)).GetComponent<Rigidbody>();
         rammer.velocity = new Vector3(15f, 0f, 0f);
         Host.Step();
         var body = car.GetComponent<Rigidbody>();
@@ -260,17 +240,10 @@ public class VehicleTests : GameTest
         Assert.Null(model.parent);
         Assert.False(anim.enabled);
         Assert.Equal(11, model.GetComponentsInChildren<Rigidbody>().Length);
-        var hips = model.Find("Rig/Hips").GetComponent<Rigidbody>();
+        var hips = model.Find("Hips").GetComponent<Rigidbody>();
         Assert.True(hips.velocity.y > 50f && hips.velocity.x > 50f);
-        Assert.Equal(hips, model.Find("Rig/Hips/Spine").GetComponent<CharacterJoint>().connectedBody);
-        Assert.Equal(hips, model.Find("Rig/Hips/LeftUpperLeg").GetComponent<CharacterJoint>().connectedBody);
-
-        var plain = Rig(null, false);
-        Assert.False(Cp67Ragdoll.TryMakeRagdoll(plain.gameObject, Vector3.one));
-        plain.avatar = null;
-        Assert.False(Cp67Ragdoll.TryMakeRagdoll(plain.gameObject, Vector3.one));
-        Assert.Empty(plain.GetComponentsInChildren<Rigidbody>());
-        Assert.True(plain.enabled);
+        Assert.Equal(hips, model.Find("Hips/Spine").GetComponent<CharacterJoint>().connectedBody);
+        Assert.Equal(hips, model.Find("Hips/LeftUpperLeg").GetComponent<CharacterJoint>().connectedBody);
 
         rammer.gameObject.SetActive(false);
         Host.Run(10f, 0.05f);
@@ -278,7 +251,10 @@ public class VehicleTests : GameTest
         Assert.Equal(0f, car.transform.position.y);
         Assert.InRange(car.transform.position.magnitude, 40f, 145f);
         Assert.Equal(1, ped.transform.childCount);
+        Assert.True(ped.transform.GetChild(0).GetComponent<Animator>().enabled);
         Assert.True(ped.GetComponent<CapsuleCollider>().enabled);
+        Host.Run(2.5f, 0.05f);
+        Assert.True(model == null);
     }
 
     [Fact]

@@ -177,7 +177,7 @@ namespace UnityEngine
     }
 
     /// <summary>Reads the project's Resources/ folder: each file there is a blank placeholder of the
-    /// asked type named after the file.</summary>
+    /// asked type named after the file (a prefab is a box, or the parts its file describes).</summary>
     public static class Resources
     {
         static string _root;
@@ -223,10 +223,15 @@ namespace UnityEngine
                 Host.CreatingPrefab = true;
                 try
                 {
-                    var go = new GameObject(name);
-                    go.AddComponent<MeshFilter>().mesh = new Mesh { name = "Cube", primitive = PrimitiveType.Cube };
-                    go.AddComponent<MeshRenderer>();
-                    made = go;
+                    var text = File.ReadAllText(file);
+                    if (text.Trim().Length > 0) made = Build(JsonDocument.Parse(text).RootElement, name, null);
+                    else
+                    {
+                        var go = new GameObject(name);
+                        go.AddComponent<MeshFilter>().mesh = new Mesh { name = "Cube", primitive = PrimitiveType.Cube };
+                        go.AddComponent<MeshRenderer>();
+                        made = go;
+                    }
                 }
                 finally { Host.CreatingPrefab = false; }
             }
@@ -243,6 +248,40 @@ namespace UnityEngine
             else return null;
             _cache[(file, type)] = made;
             return made;
+        }
+
+        /// <summary>A prefab described in its placeholder file, as JSON: {"components": {"Type":
+        /// {"field": value}}, "children": [{"name": "...", "position": [x, y, z], "components": ...,
+        /// "children": ...}]}. A Vector3 is [x, y, z], an enum its name, an object field a nested
+        /// {"field": value}.</summary>
+        static GameObject Build(JsonElement node, string name, Transform parent)
+        {
+            var go = new GameObject(node.TryGetProperty("name", out var n) ? n.GetString() : name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            if (node.TryGetProperty("position", out var p)) go.transform.localPosition = (Vector3)Value(p, typeof(Vector3));
+            if (node.TryGetProperty("components", out var cs))
+                foreach (var c in cs.EnumerateObject())
+                    Assign(go.AddComponent(typeof(Object).Assembly.GetType("UnityEngine." + c.Name, true)), c.Value);
+            if (node.TryGetProperty("children", out var children))
+                foreach (var child in children.EnumerateArray()) Build(child, null, go.transform);
+            return go;
+        }
+        static void Assign(object target, JsonElement fields)
+        {
+            foreach (var f in fields.EnumerateObject())
+            {
+                var field = target.GetType().GetField(f.Name) ?? throw new ArgumentException("no field " + f.Name + " in " + target.GetType().Name);
+                field.SetValue(target, Value(f.Value, field.FieldType));
+            }
+        }
+        static object Value(JsonElement v, Type t)
+        {
+            if (t == typeof(Vector3)) return new Vector3(v[0].GetSingle(), v[1].GetSingle(), v[2].GetSingle());
+            if (t.IsEnum) return Enum.Parse(t, v.GetString());
+            if (v.ValueKind != JsonValueKind.Object) return v.Deserialize(t);
+            var o = Activator.CreateInstance(t);
+            Assign(o, v);
+            return o;
         }
     }
 

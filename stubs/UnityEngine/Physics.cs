@@ -1,6 +1,7 @@
 // Stand-in for the engine's physics (UnityEngine): plain, with no solver and no collision
 // response. After each fixed step non-kinematic rigidbodies move by their velocity (gravity,
-// forces); colliders overlap by their world bounds and get the trigger / collision messages
+// forces) and stop on the top of a fixed collider they come down onto; wheels that touch one
+// drive, brake and steer their body (no suspension, no slip, no tipping over); colliders overlap by their world bounds and get the trigger / collision messages
 // (one side needs a Rigidbody or a CharacterController, as in the engine); Raycast, BoxCast and
 // SphereCast test the same boxes. Not the engine's code.
 using System;
@@ -191,9 +192,13 @@ namespace UnityEngine
         /// <summary>One physics step: move the bodies, then send the overlap messages.</summary>
         internal static void Simulate(float dt)
         {
+            var cols = LiveColliders();
+            var floors = cols.Where(c => !c.isTrigger && c.attachedRigidbody == null && !(c is CharacterController)).ToArray();
             foreach (var rb in Object.FindObjectsOfType<Rigidbody>())
             {
                 if (rb.isKinematic) continue;
+                var own = cols.Where(c => !c.isTrigger && c.attachedRigidbody == rb).ToArray();
+                Drive(rb, own.OfType<WheelCollider>().ToArray(), floors, dt);
                 if (rb.useGravity) rb.velocity += gravity * dt;
                 if (rb.drag > 0) rb.velocity *= 1f / (1f + rb.drag * dt);
                 if (rb.angularDrag > 0) rb.angularVelocity *= 1f / (1f + rb.angularDrag * dt);
@@ -202,9 +207,24 @@ namespace UnityEngine
                 var w = rb.angularVelocity;
                 if (w.sqrMagnitude > 1e-10f)
                     rb.transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * rb.transform.rotation;
+                // A body that came down onto a floor this step stops on its top.
+                float lift = 0;
+                foreach (var c in own)
+                {
+                    var b = c.bounds;
+                    foreach (var f in floors)
+                    {
+                        float top = f.bounds.max.y;
+                        if (Over(b, f.bounds) && b.min.y < top && b.min.y - v.y * dt >= top - Touch) lift = Mathf.Max(lift, top - b.min.y);
+                    }
+                }
+                if (lift > 0)
+                {
+                    rb.transform.position += Vector3.up * lift;
+                    if (rb.velocity.y < 0) rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z);
+                }
             }
 
-            var cols = LiveColliders();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < cols.Length; i++)
                 for (int j = i + 1; j < cols.Length; j++)
@@ -231,6 +251,37 @@ namespace UnityEngine
                 _contacts.Remove(k);
                 if (trig && k.Item1.Live && k.Item2.Live) Pair(k.Item1, k.Item2, "OnTriggerExit");
             }
+        }
+
+        const float Touch = 0.01f;
+        static bool Over(Bounds a, Bounds b) =>
+            a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.z <= b.max.z && a.max.z >= b.min.z;
+
+        /// <summary>The wheels that touch a floor push their body along their heading with
+        /// motorTorque / radius, brake it down to a stop with brakeTorque / radius, and turn it
+        /// toward the steered wheels at forward speed × tan(steer) / wheelbase.</summary>
+        static void Drive(Rigidbody rb, WheelCollider[] wheels, Collider[] floors, float dt)
+        {
+            var grounded = wheels.Where(w => floors.Any(f => Over(w.bounds, f.bounds) && Mathf.Abs(w.bounds.min.y - f.bounds.max.y) <= Touch)).ToArray();
+            if (grounded.Length == 0) return;
+            float mass = Mathf.Max(1e-4f, rb.mass), brake = 0, steer = 0;
+            foreach (var w in grounded)
+            {
+                rb.velocity += w.transform.rotation * Quaternion.Euler(0, w.steerAngle, 0) * Vector3.forward * (w.motorTorque / w.radius * dt / mass);
+                brake += w.brakeTorque / w.radius * dt / mass;
+                if (Mathf.Abs(w.steerAngle) > Mathf.Abs(steer)) steer = w.steerAngle;
+            }
+            var v = rb.velocity;
+            var planar = new Vector3(v.x, 0, v.z);
+            planar = planar.magnitude <= brake ? Vector3.zero : planar - planar.normalized * brake;
+            rb.velocity = planar + Vector3.up * v.y;
+            var z = wheels.Select(w => rb.transform.InverseTransformPoint(w.transform.position).z).ToArray();
+            float wheelbase = z.Max() - z.Min();
+            if (steer == 0 || wheelbase <= 0) return;
+            float yaw = Vector3.Dot(rb.velocity, rb.transform.forward) * Mathf.Tan(steer * Mathf.Deg2Rad) / wheelbase * dt * Mathf.Rad2Deg;
+            var turn = Quaternion.Euler(0, yaw, 0);
+            rb.transform.rotation = turn * rb.transform.rotation;
+            rb.velocity = turn * rb.velocity;
         }
 
         static void Pair(Collider a, Collider b, string message)
