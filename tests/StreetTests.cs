@@ -266,9 +266,11 @@ public class StreetTests : GameTest
 
         Key(KeyCode.E);
         Assert.True(player.activeSelf);
-        Assert.Equal(ms.doorPosition[0].transform.position, player.transform.position);
-        Host.SetAxis("Vertical", 0);
+        var door = ms.doorPosition[0].transform.position;
+        Assert.Equal(door, player.transform.position);
         Host.Run(0.1f);
+        Assert.True(Vector3.Distance(door, player.transform.position) > 0.2f);
+        Host.SetAxis("Vertical", 0);
         Assert.Equal(0f, wheels[1].motorTorque);
         Assert.Equal(1280f, wheels[1].brakeTorque, 3);
         Assert.False(Go("SYMETIA_ChaseCam").activeSelf);
