@@ -1,9 +1,10 @@
 // Stand-in for the engine's physics (UnityEngine): plain, with no solver and no collision
 // response. After each fixed step non-kinematic rigidbodies move by their velocity (gravity,
 // forces) and stop on the top of a fixed collider they come down onto; wheels that touch one
-// drive, brake and steer their body (no suspension, no slip, no tipping over); colliders overlap by their world bounds and get the trigger / collision messages
-// (one side needs a Rigidbody or a CharacterController, as in the engine); Raycast, BoxCast and
-// SphereCast test the same boxes. Not the engine's code.
+// drive, brake and steer their body (no suspension, no slip, no tipping over); colliders overlap
+// by their world bounds and get the trigger / collision messages (one side needs a Rigidbody or a
+// CharacterController, as in the engine); Raycast, BoxCast and SphereCast test the same boxes.
+// Not the engine's code.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -193,11 +194,12 @@ namespace UnityEngine
         internal static void Simulate(float dt)
         {
             var cols = LiveColliders();
-            var floors = cols.Where(c => !c.isTrigger && c.attachedRigidbody == null && !(c is CharacterController)).ToArray();
+            var solid = cols.Where(c => !c.isTrigger).ToLookup(c => c.attachedRigidbody);
+            var floors = solid[null].Where(c => !(c is CharacterController)).ToArray();
             foreach (var rb in Object.FindObjectsOfType<Rigidbody>())
             {
                 if (rb.isKinematic) continue;
-                var own = cols.Where(c => !c.isTrigger && c.attachedRigidbody == rb).ToArray();
+                var own = solid[rb].ToArray();
                 Drive(rb, own.OfType<WheelCollider>().ToArray(), floors, dt);
                 if (rb.useGravity) rb.velocity += gravity * dt;
                 if (rb.drag > 0) rb.velocity *= 1f / (1f + rb.drag * dt);
