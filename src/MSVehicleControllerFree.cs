@@ -285,12 +285,12 @@ public class MSVehicleControllerFree : MonoBehaviour
             // All wheels are driven: 40% of torque to the front, 60% to the rear.
             w.motorTorque = _isFront[i] ? wheelTorque * 0.4f : wheelTorque * 0.6f;
 
-            // Later assignments win: handbrake replaces normal braking on rear wheels. Coasting
-            // drag (throttle near zero, above 1 km/h) replaces both on every wheel.
+            // Later assignments win: coasting drag (throttle near zero, above 1 km/h) applies on
+            // every wheel, and handbrake replaces it and normal braking on rear wheels.
             float b = 0f;
             if (braking) b = brakeTorque;
-            if (_handbrake && !_isFront[i]) b = brakeTorque * 1.4f;
             if (Mathf.Abs(_throttle) < 0.05f && KMh > 1f) b = brakeTorque * 0.06f;
+            if (_handbrake && !_isFront[i]) b = brakeTorque * 1.4f;
             w.brakeTorque = b;
 
             // ручник снижает боковое сцепление задних колёс, чтобы машину заносило

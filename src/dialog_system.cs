@@ -47,12 +47,13 @@ public class dialog_system : MonoBehaviour
                 }
             }
             // Checked after the display so the press past the last line is the one that closes it.
+            // A drone dialog stays active until the next stay frame counts the drone and removes it.
             if (langue_setting.langue == 0)
             {
                 if (numberDialog >= message.Length)
                 {
                     text.SetActive(false);
-                    if (remove_dialog)
+                    if (remove_dialog && !dron)
                     {
                         gameObject.SetActive(false);
                     }
@@ -63,7 +64,7 @@ public class dialog_system : MonoBehaviour
                 if (numberDialog >= messageeng.Length)
                 {
                     text.SetActive(false);
-                    if (remove_dialog)
+                    if (remove_dialog && !dron)
                     {
                         gameObject.SetActive(false);
                     }

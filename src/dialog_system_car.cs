@@ -41,10 +41,11 @@ public class dialog_system_car : MonoBehaviour
                         text_dialog.text = message[numberDialog];
                     }
                     // Past the last page the dialog box hides; with remove_dialog the trigger
-                    // object is deactivated too, so it fires once.
+                    // object is deactivated too, so it fires once (a drone dialog on the next stay
+                    // step, once the drone is counted).
                     if(numberDialog >= message.Length){
                         text.SetActive(false);
-                        if(remove_dialog == true){
+                        if(remove_dialog == true && dron == false){
                             gameObject.SetActive(false);
                         }
                     }
@@ -54,7 +55,7 @@ public class dialog_system_car : MonoBehaviour
                     }
                     if(numberDialog >= messageeng.Length){
                         text.SetActive(false);
-                        if(remove_dialog == true){
+                        if(remove_dialog == true && dron == false){
                             gameObject.SetActive(false);
                         }
                     }

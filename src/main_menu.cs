@@ -23,7 +23,7 @@ public class main_menu : MonoBehaviour
     void Start()
     {
         // Shows the volume in memory first, then the saved one below replaces it if there is one.
-        slider_obj.value = sound_global.volume_sounds;
+        slider_obj.SetValueWithoutNotify(sound_global.volume_sounds);
         control.SetActive(false);
         gameplay.SetActive(false);
         graphic.SetActive(false);

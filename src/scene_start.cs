@@ -42,10 +42,8 @@ public class scene_start : MonoBehaviour
             image_black1_1.SetActive(false);
             image_black1_2.SetActive(true);
         }
-        // The menu scene starts loading after 12 seconds, so the later steps happen only while it
-        // loads.
+        // The second splash shows from 12 seconds; the menu loads after 24.
         if(s > 12){
-            SceneManager.LoadScene("menu");
             image2.SetActive(true);
             image_black1_2.SetActive(false);
             image_black2_1.SetActive(true);

@@ -36,11 +36,10 @@ public class target_menu : MonoBehaviour
             
         }
 
-        // P toggles block_rasst; a press that sets it is released without clearing, since release
-        // is only checked on the next frame.
+        // P toggles block_rasst: one press sets it, the next press clears it.
         if (block_rasst == true)
         {
-            if (Input.GetKeyUp("p"))
+            if (Input.GetKeyDown("p"))
             {
                 block_rasst = false;
             }

@@ -95,7 +95,8 @@ public class CombatTests : GameTest
         Host.ReleaseMouse(0);
         (int clip, int reserve) = (w.ClipAmmo, w.ReserveAmmo);
         Key(KeyCode.R);
-        Host.Run(1.8f);
+        Host.Run(1.6f);
+        Host.Step(0.3f);
         Assert.Equal((clip + reserve, 0), (w.ClipAmmo, w.ReserveAmmo));
         Key(KeyCode.R);
         Assert.False(w.Reloading);

@@ -18,7 +18,7 @@ public class FlowTests : GameTest
     static bool On(string name) => Go(name).activeSelf;
 
     [Fact]
-    public void IntroShowsSecondBlackImageAt7AndLoadsMenuAt12()
+    public void IntroShowsBothSplashesOnTheTimerAndLoadsMenuAt24()
     {
         Start("intro");
         Host.Run(6.8f);
@@ -27,6 +27,13 @@ public class FlowTests : GameTest
         Host.Run(0.3f);
         Assert.False(On("Black1_1"));
         Assert.True(On("Black1_2"));
+        Host.Run(5f);
+        Assert.Equal("intro", Scene());
+        Assert.True(On("Image2") && On("Black2_1"));
+        Assert.False(On("Black1_2"));
+        Host.Run(7f);
+        Assert.True(On("Black2_2"));
+        Assert.False(On("Black2_1"));
         Host.Run(4.8f);
         Assert.Equal("intro", Scene());
         Host.Run(0.2f);

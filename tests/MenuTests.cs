@@ -9,6 +9,7 @@ public class MenuTests : GameTest
         PlayerPrefs.SetInt("langue", 0);
         PlayerPrefs.SetInt("Traffic", 0);
         PlayerPrefs.SetFloat("SoundVolume", 0.3f);
+        sound_global.volume_sounds = 0.7f;
         Host.Boot("menu");
         Host.Step();
         Assert.Equal("Русский", Text("LangueText"));

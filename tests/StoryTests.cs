@@ -230,6 +230,9 @@ public class StoryTests : GameTest
         Key(KeyCode.P);
         Host.Run(0.1f);
         Assert.False(t.panel.activeSelf || t.active_rasst);
+        Assert.True(menu.block_rasst);
+        Key(KeyCode.P);
+        Assert.False(menu.block_rasst);
         menu.vector_position = t.transform.position + new Vector3(0, 0, 4.4f);
         Key(KeyCode.Return);
         Host.Step();
@@ -270,13 +273,12 @@ public class StoryTests : GameTest
         var m = Missions();
         var d = Dialog(Zone<Transform>("Dialog", new Vector3(0, 1, 4)), "Drone");
         d.dron = true;
-        d.remove_dialog = false;
         Walk(1, 1f);
         Assert.Equal("Drone", Text("DialogText"));
         Assert.Equal(0, m.drons);
         Key(KeyCode.Return);
         Host.Run(0.1f);
-        Assert.False(d.text.activeSelf);
+        Assert.False(d.text.activeSelf || d.gameObject.activeSelf);
         Assert.Equal(1, m.drons);
         Assert.Equal(1, PlayerPrefs.GetInt("Drons"));
         Assert.True(m.text_dron.activeSelf);
@@ -301,7 +303,6 @@ public class StoryTests : GameTest
         d.targets = new[] { menu.gameObject };
         d.camera_start = t.gameObject;
         d.dron = true;
-        d.remove_dialog = false;
         var car = Mover("car_player", new Vector3(10, 0.5f, 0));
         Host.Step();
         player.SetActive(false);
@@ -312,15 +313,17 @@ public class StoryTests : GameTest
         Assert.Equal("Car 0", Text("CarText"));
         Key(KeyCode.Return);
         Assert.Equal("Car 1", Text("CarText"));
-        Key(KeyCode.Return);
-        Host.Run(0.1f);
-        Assert.False(d.text.activeSelf);
-        Assert.Equal(1, m.drons);
-        Assert.True(m.drons_text);
         car.transform.position = new Vector3(10, 0.5f, 0);
         Host.Run(0.1f);
         Key(KeyCode.Return);
-        Assert.Equal(2, d.numberDialog);
+        Assert.Equal(1, d.numberDialog);
+        car.transform.position = new Vector3(10, 0.5f, 3.5f);
+        Host.Run(0.1f);
+        Key(KeyCode.Return);
+        Host.Run(0.1f);
+        Assert.False(d.text.activeSelf || d.gameObject.activeSelf);
+        Assert.Equal(1, m.drons);
+        Assert.True(m.drons_text);
     }
 
     [Fact]

@@ -255,6 +255,11 @@ public class StreetTests : GameTest
         Host.Step();
         Assert.Equal(36f, hit_detector.speed_active, 1);
         Assert.True(hit_detector.hit);
+        Host.SetAxis("Vertical", 0);
+        Host.Run(0.05f);
+        Assert.Equal(192f, wheels[0].brakeTorque, 3);
+        Assert.Equal(4480f, wheels[1].brakeTorque, 3);
+        Host.SetAxis("Vertical", 1);
 
         Go("Car1").transform.position = new Vector3(99, 0, 99);
         Key(KeyCode.L);

@@ -96,8 +96,8 @@ namespace SYMETIA
             float x = Screen.width - w - 20;
             float y = 20;
             // Fades in over the first 0.5 s and out over the last 0.5 s; e.g. timer 3.75 gives
-            // alpha 1.0 and timer 0.25 gives 1.0 too.
-            float alpha = Mathf.Clamp01(_toastTimer > 3.5f ? (4f - _toastTimer) * 4f : (_toastTimer < 0.5f ? _toastTimer * 4f : 1f));
+            // alpha 0.5 and timer 0.25 gives 0.5 too.
+            float alpha = Mathf.Clamp01(_toastTimer > 3.5f ? (4f - _toastTimer) * 2f : (_toastTimer < 0.5f ? _toastTimer * 2f : 1f));
             // At alpha 0 the panel sits its full width plus 30 px to the right, so fading also
             // slides it in from off-screen.
             float slideX = x + (1f - alpha) * (w + 30f);

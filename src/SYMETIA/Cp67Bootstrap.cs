@@ -7,13 +7,13 @@ namespace SYMETIA
     /// <summary>Attaches all SYMETIA systems after each scene load.</summary>
     public static class Cp67Bootstrap
     {
-        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.AfterSceneLoad)]
         private static void Init()
         {
-            // Runs before the first scene loads, so that first scene is set up by the sceneLoaded
-            // event and later ones by the same handler.
+            // Runs once the first scene's objects exist; later scenes are set up by the sceneLoaded
+            // handler.
             SceneManager.sceneLoaded += OnSceneLoaded;
-            // Also set up the active scene directly; duplicate work is avoided by the name checks
+            // The first scene is set up directly; duplicate work is avoided by the name checks
             // further down.
             TrySetup(SceneManager.GetActiveScene());
         }

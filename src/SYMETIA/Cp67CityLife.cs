@@ -175,6 +175,7 @@ namespace SYMETIA
             GameObject droneGo = droneRes != null
                 ? Object.Instantiate(droneRes, target.transform.position + Vector3.up * 14f, Quaternion.identity)
                 : GameObject.CreatePrimitive(PrimitiveType.Sphere);
+            if (droneRes == null) droneGo.transform.position = target.transform.position + Vector3.up * 14f;
             droneGo.name = "SYMETIA_ScanDrone";
             // Any enemy drone behaviour on the spawned prefab is removed so this drone only scans
             // and does not patrol or shoot.

@@ -223,6 +223,7 @@ namespace SYMETIA
             _driving = false;
             _engine.Stop();
             _cam.gameObject.SetActive(false);
+            foreach (var l in _headlights) l.enabled = false;
 
             // The exit point is 2.2 units to the vehicle's left, then dropped to the ground below
             // if the raycast finds any.

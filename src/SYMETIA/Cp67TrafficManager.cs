@@ -431,11 +431,11 @@ namespace SYMETIA
         {
             switch (other.tag)
             {
-                case "Speed_5": _cruise = 5f / _speedKoef; break;
-                case "Speed_10": _cruise = 10f / _speedKoef; break;
-                case "Speed_15": _cruise = 15f / _speedKoef; break;
-                case "Speed_25": _cruise = 25f / _speedKoef; break;
-                case "Speed_35": _cruise = 35f / _speedKoef; break;
+                case "Speed_5": _cruise = 5f / Mathf.Max(0.5f, _speedKoef); break;
+                case "Speed_10": _cruise = 10f / Mathf.Max(0.5f, _speedKoef); break;
+                case "Speed_15": _cruise = 15f / Mathf.Max(0.5f, _speedKoef); break;
+                case "Speed_25": _cruise = 25f / Mathf.Max(0.5f, _speedKoef); break;
+                case "Speed_35": _cruise = 35f / Mathf.Max(0.5f, _speedKoef); break;
             }
         }
 

@@ -40,7 +40,8 @@ namespace SYMETIA
         int _current = -1;   // -1 none, 0 pistol, 1 rifle
         int _clip;
         /// <summary>
-        /// _reloadUntil starts at -1 so Reloading is false until the first reload.
+        /// _reloadUntil is -1 while no reload is pending, so Reloading is false until the first
+        /// reload and again once its refill is done.
         /// </summary>
         float _nextFire, _reloadUntil = -1f;
 
@@ -52,6 +53,7 @@ namespace SYMETIA
         private AudioSource _audio;
         private AudioClip _sfxPistol, _sfxRifle, _sfxReload, _sfxEmpty, _sfxHitMetal;
         private GameObject _weaponRoot;      // simple first-person gun model
+        private Material _body, _accent;     // its materials, destroyed with the next rebuild
         private Light _muzzleLight;
         private LineRenderer _tracer;
         private float _tracerTimer;
@@ -132,7 +134,9 @@ namespace SYMETIA
                 _reloadUntil = Time.time + Cur.reloadTime;
                 if (_sfxReload) _audio.PlayOneShot(_sfxReload, 0.8f);
             }
-            if (Reloading)
+            // A started reload stays pending until its refill, even when the frame that would
+            // have done it was skipped or ran long.
+            if (_reloadUntil >= 0f)
             {
                 // Finishes one frame early so the refill lands on the last frame of the reload
                 // instead of the frame after.
@@ -143,6 +147,7 @@ namespace SYMETIA
                     int take = Mathf.Min(Cur.clipSize - _clip, Ammo);
                     _clip += take; Ammo -= take;
                     Cp67Inventory.Instance.Save();
+                    _reloadUntil = -1f;
                 }
                 // No firing during a reload.
                 return;
@@ -241,9 +246,10 @@ namespace SYMETIA
         // ---------------------------------------------------------
         private void BuildWeaponModel()
         {
-            // The model is rebuilt on every draw, so the previous gun and its light and tracer are
-            // dropped.
+            // The model is rebuilt on every draw, so the previous gun, its light, tracer and
+            // materials are dropped.
             if (_weaponRoot) Destroy(_weaponRoot);
+            if (_body) { Destroy(_body); Destroy(_accent); }
             _weaponRoot = new GameObject("SYMETIA_WeaponModel");
             _weaponRoot.transform.SetParent(_cam.transform, false);
             // Offset right, down and forward of the camera so the gun sits in the lower-right of
@@ -252,8 +258,8 @@ namespace SYMETIA
             _weaponRoot.transform.localRotation = Quaternion.identity;
 
             Color flash = Cur.flashColor;
-            Material body = Cp67Util.FlatMaterial(new Color(0.12f, 0.13f, 0.15f), 0.6f, 0.7f);
-            Material accent = Cp67Util.EmissiveMaterial(flash);
+            Material body = _body = Cp67Util.FlatMaterial(new Color(0.12f, 0.13f, 0.15f), 0.6f, 0.7f);
+            Material accent = _accent = Cp67Util.EmissiveMaterial(flash);
 
             if (_current == 0)
             {

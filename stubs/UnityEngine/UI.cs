@@ -114,5 +114,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
+        public void SetValueWithoutNotify(float input) => _value = Mathf.Clamp(input, minValue, maxValue);
     }
 }
