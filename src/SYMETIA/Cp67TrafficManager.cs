@@ -325,7 +325,7 @@ namespace SYMETIA
         public void AssignPath(Cp67TrafficSetup.PathEntry entry, float t01)
         {
             _path = entry.path;
-            _speedKoef = entry.speedKoef;
+            _speedKoef = Mathf.Max(0.5f, entry.speedKoef);
             // Speed-zone values are divided by speedKoef. For example, speedKoef 1.5 gives a
             // default cruise of 15 / 1.5 = 10. The divisor is clamped to at least 0.5 here, so the
             // cruise is at most 30.
@@ -431,11 +431,11 @@ namespace SYMETIA
         {
             switch (other.tag)
             {
-                case "Speed_5": _cruise = 5f / Mathf.Max(0.5f, _speedKoef); break;
-                case "Speed_10": _cruise = 10f / Mathf.Max(0.5f, _speedKoef); break;
-                case "Speed_15": _cruise = 15f / Mathf.Max(0.5f, _speedKoef); break;
-                case "Speed_25": _cruise = 25f / Mathf.Max(0.5f, _speedKoef); break;
-                case "Speed_35": _cruise = 35f / Mathf.Max(0.5f, _speedKoef); break;
+                case "Speed_5": _cruise = 5f / _speedKoef; break;
+                case "Speed_10": _cruise = 10f / _speedKoef; break;
+                case "Speed_15": _cruise = 15f / _speedKoef; break;
+                case "Speed_25": _cruise = 25f / _speedKoef; break;
+                case "Speed_35": _cruise = 35f / _speedKoef; break;
             }
         }
 
