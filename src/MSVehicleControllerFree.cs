@@ -268,7 +268,7 @@ public class MSVehicleControllerFree : MonoBehaviour
         float speedRatio = Mathf.Clamp01(KMh / topSpeedKmh);
         // Steering narrows linearly with speed. At topSpeedKmh only 42% remains, e.g. 32 degrees
         // becomes about 13.4.
-        float steer = maxSteerAngle * Mathf.Lerp(1f, 0.42f, speedRatio) * _steer;
+        float steerAngle = maxSteerAngle * Mathf.Lerp(1f, 0.42f, speedRatio) * _steer;
         // Reverse drive starts only once forward speed is under 1 m/s. Above that, negative
         // throttle sets the braking flag instead.
         bool reversing = _throttle < -0.05f && Vector3.Dot(_rb.velocity, transform.forward) < 1f;
@@ -281,7 +281,7 @@ public class MSVehicleControllerFree : MonoBehaviour
         for (int i = 0; i < _wheels.Length; i++)
         {
             WheelCollider w = _wheels[i];
-            if (_isFront[i]) w.steerAngle = steer;
+            if (_isFront[i]) w.steerAngle = steerAngle;
             // All wheels are driven: 40% of torque to the front, 60% to the rear.
             w.motorTorque = _isFront[i] ? wheelTorque * 0.4f : wheelTorque * 0.6f;
 

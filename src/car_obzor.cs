@@ -34,17 +34,17 @@ public class car_obzor : MonoBehaviour
     void OnTriggerStay(Collider other)
     {
         if (follow == null) return;
-        string tag = other.gameObject.tag;
+        string otherTag = other.gameObject.tag;
         // Only followers with npc set also stop for car_trigger.
         bool stopTag = follow.npc
-            ? (tag == "car_stop" || (tag == "Player") || tag == "car_trigger" || tag == "car_trigger_player")
-            : (tag == "car_stop" || (tag == "Player") || tag == "car_trigger_player");
+            ? (otherTag == "car_stop" || (otherTag == "Player") || otherTag == "car_trigger" || otherTag == "car_trigger_player")
+            : (otherTag == "car_stop" || (otherTag == "Player") || otherTag == "car_trigger_player");
         if (stopTag)
             follow.AssertStop();
         // Only followers with npc unset honk.
         if (!follow.npc)
         {
-            if ((tag == "Player") || tag == "car_trigger_player")
+            if ((otherTag == "Player") || otherTag == "car_trigger_player")
             {
                 if (horn != null) { horn.enabled = true; hornUntil = Time.time + 0.6f; }
             }

@@ -27,9 +27,9 @@ public class cars_hit : MonoBehaviour {
             if ((hit_detector.hit2 == true && npc == true))
             {
                 gameObject.GetComponentInParent<Rigidbody>().isKinematic = false;
-                var c = gameObject.GetComponentInParent<PathCreation.Examples.PathFollower>();
+                var follower = gameObject.GetComponentInParent<PathCreation.Examples.PathFollower>();
                 gameObject.GetComponentInParent<spawn_cars>().dead = true;
-                c.enabled = false;
+                follower.enabled = false;
             }
         }
 
@@ -37,9 +37,9 @@ public class cars_hit : MonoBehaviour {
         if (other.gameObject.tag == "car_trigger_2"&&npc)
         {
             gameObject.GetComponentInParent<Rigidbody>().isKinematic = false;
-            var c = gameObject.GetComponentInParent<PathCreation.Examples.PathFollower>();
+            var follower = gameObject.GetComponentInParent<PathCreation.Examples.PathFollower>();
             gameObject.GetComponentInParent<spawn_cars>().dead = true;
-            c.enabled = false;
+            follower.enabled = false;
         }
     }
 }

@@ -104,11 +104,11 @@ public class dialog_system : MonoBehaviour
                     // keeps later stay frames from counting again.
                     if (dron == true)
                     {
-                        mission_complete check_misssion = FindObjectOfType<mission_complete>();
+                        mission_complete check_mission = FindObjectOfType<mission_complete>();
                         dron_text_script dron_text = FindObjectOfType<dron_text_script>();
-                        check_misssion.drons++;
-                        check_misssion.drons_text = true;
-                        PlayerPrefs.SetInt("Drons", check_misssion.drons);
+                        check_mission.drons++;
+                        check_mission.drons_text = true;
+                        PlayerPrefs.SetInt("Drons", check_mission.drons);
                         PlayerPrefs.Save();
                         dron = false;
                     }
@@ -132,11 +132,11 @@ public class dialog_system : MonoBehaviour
                 {
                     if (dron == true)
                     {
-                        mission_complete check_misssion = FindObjectOfType<mission_complete>();
+                        mission_complete check_mission = FindObjectOfType<mission_complete>();
                         dron_text_script dron_text = FindObjectOfType<dron_text_script>();
-                        check_misssion.drons++;
-                        check_misssion.drons_text = true;
-                        PlayerPrefs.SetInt("Drons", check_misssion.drons);
+                        check_mission.drons++;
+                        check_mission.drons_text = true;
+                        PlayerPrefs.SetInt("Drons", check_mission.drons);
                         PlayerPrefs.Save();
                         dron = false;
                     }

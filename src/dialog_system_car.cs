@@ -96,12 +96,12 @@ public class dialog_system_car : MonoBehaviour
             if(langue_setting.langue == 0){
                 if(numberDialog >= message.Length){
                     if(dron == true){
-                        mission_complete dron_start = FindObjectOfType<mission_complete>();
+                        mission_complete check_mission = FindObjectOfType<mission_complete>();
                         FindObjectOfType<dron_text_script>();
                         // Raises the shared drone count by one and starts the five-second drone
                         // notice in mission_complete.
-                        dron_start.drons = dron_start.drons + 1;
-                        dron_start.drons_text = true;
+                        check_mission.drons = check_mission.drons + 1;
+                        check_mission.drons_text = true;
                         dron = false;
                     }
                     text.SetActive(false);
@@ -118,10 +118,10 @@ public class dialog_system_car : MonoBehaviour
             }else{
                 if(numberDialog >= messageeng.Length){
                     if(dron == true){
-                        mission_complete dron_start = FindObjectOfType<mission_complete>();
+                        mission_complete check_mission = FindObjectOfType<mission_complete>();
                         FindObjectOfType<dron_text_script>();
-                        dron_start.drons = dron_start.drons + 1;
-                        dron_start.drons_text = true;
+                        check_mission.drons = check_mission.drons + 1;
+                        check_mission.drons_text = true;
                         dron = false;
                     }
                     text.SetActive(false);

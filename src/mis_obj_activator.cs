@@ -23,8 +23,8 @@ public class mis_obj_activator : MonoBehaviour
     {
         // Looked up every frame, so missions must carry a mission_complete component or this
         // throws.
-        mission_complete a = missions.GetComponent<mission_complete>();
-        if (a.mis_complete1 == 5)
+        mission_complete mission = missions.GetComponent<mission_complete>();
+        if (mission.mis_complete1 == 5)
         {
             svet1.SetActive(true);
             svet2.SetActive(false);
@@ -32,7 +32,7 @@ public class mis_obj_activator : MonoBehaviour
     
         // Stage 5 shows svet1 regardless of the siren; stage 6 swaps to svet2 only once some
         // activator has raised the siren flag.
-        if (a.mis_complete1 == 6 && sirena == true)
+        if (mission.mis_complete1 == 6 && sirena == true)
         {
             svet1.SetActive(false);
             svet2.SetActive(true);

@@ -12,7 +12,7 @@ public class perekrestok_stop : MonoBehaviour
     /// Start position captured in Start, so pos must be set in the Inspector as the alternate
     /// place.
     /// </summary>
-    Vector3 pos2;
+    Vector3 startPos;
 
     public float nextActionTime;
 
@@ -22,7 +22,7 @@ public class perekrestok_stop : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        pos2 = transform.position;
+        startPos = transform.position;
         // A positive preset value acts as a first switch time, letting blockers be staggered; 0 or
         // less means one period from start.
         if(nextActionTime <= 0)
@@ -38,7 +38,7 @@ public class perekrestok_stop : MonoBehaviour
             // rhythm; after a long stall it catches up one switch per frame.
             nextActionTime += period;
             atAlternate = !atAlternate;
-            transform.position = (atAlternate ? pos : pos2);
+            transform.position = (atAlternate ? pos : startPos);
         }
     }
 }

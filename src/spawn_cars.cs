@@ -9,7 +9,7 @@ public class spawn_cars : MonoBehaviour
 {
     public float nextActionTime;
     public bool dead;
-    private bool stop;
+    private bool started;
     public RuntimeAnimatorController dead_anim;
     public float timer;
     public bool activator;
@@ -26,17 +26,16 @@ public class spawn_cars : MonoBehaviour
     void Update()
     {
         deactivator_npc deact = GetComponentInParent<deactivator_npc>();
-        // stop makes the start happen once; later it also marks the car as started for the check
-        // below.
-        if (timer > nextActionTime && !stop)
+        // started makes the start happen once; the check below also reads it.
+        if (timer > nextActionTime && !started)
         {
-            stop = true;
+            started = true;
             GetComponent<PathFollower>().enabled = true;
          }
 
       // A started car with a hidden body is kinematic and keeps moving along the path, and its
       // dead state is cleared.
-      if(transform.Find("Vehicle2").gameObject.activeSelf == false && stop == true)
+      if(transform.Find("Vehicle2").gameObject.activeSelf == false && started == true)
         {
            gameObject.GetComponent<Rigidbody>().isKinematic = true;
             gameObject.GetComponent<PathFollower>().enabled = true;

@@ -33,8 +33,8 @@ public class tasks : MonoBehaviour {
                 target.block_rasst = false;
                 target.block_car = false;
                 target.rasst = true;
-                target_mission target2 = camera_start.GetComponent<target_mission>();
-                target2.active_rasst = true;
+                target_mission mission_target = camera_start.GetComponent<target_mission>();
+                mission_target.active_rasst = true;
                 AudioSource music_ticok = music.GetComponent<AudioSource>();
                 music_ticok.enabled = false;
             }

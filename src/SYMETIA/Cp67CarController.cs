@@ -60,11 +60,11 @@ namespace SYMETIA
                 if (n.Contains("wheel") || n.Contains("tire") || n.Contains("tyre") || n.Contains("roda"))
                     wheelMeshes.Add(mr.transform);
             }
-            float frontZ = 0f;
+            float sumZ = 0f;
             // The average local z of all wheels splits front from rear; wheels at or ahead of it
             // count as front and steer.
-            foreach (var wc in cols) frontZ += transform.InverseTransformPoint(wc.transform.position).z;
-            float mid = cols.Length > 0 ? frontZ / cols.Length : 0f;
+            foreach (var wc in cols) sumZ += transform.InverseTransformPoint(wc.transform.position).z;
+            float mid = cols.Length > 0 ? sumZ / cols.Length : 0f;
             foreach (var wc in cols)
             {
                 var ax = new Axle();

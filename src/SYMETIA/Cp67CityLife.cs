@@ -179,7 +179,7 @@ namespace SYMETIA
             droneGo.name = "SYMETIA_ScanDrone";
             // Any enemy drone behaviour on the spawned prefab is removed so this drone only scans
             // and does not patrol or shoot.
-            foreach (var pc in droneGo.GetComponents<Cp67EnemyDrone>()) Destroy(pc);
+            foreach (var drone in droneGo.GetComponents<Cp67EnemyDrone>()) Destroy(drone);
             var l = new GameObject("ScanLight").AddComponent<Light>();
             l.transform.SetParent(droneGo.transform, false);
             l.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
@@ -199,8 +199,8 @@ namespace SYMETIA
             {
                 // After the scan the drone climbs at 8 units per second for 3 seconds, about 24
                 // units, before it is destroyed.
-                float up = Time.time + 3f;
-                while (Time.time < up && droneGo != null)
+                float climbEnd = Time.time + 3f;
+                while (Time.time < climbEnd && droneGo != null)
                 {
                     droneGo.transform.position += Vector3.up * 8f * Time.deltaTime;
                     yield return null;

@@ -161,7 +161,7 @@ namespace SYMETIA
             Destroy(gameObject, 0.05f);
         }
 
-        protected void ShootAtPlayer(Vector3 muzzleOffsetWorld)
+        protected void ShootAtPlayer(Vector3 muzzlePos)
         {
             if (!PlayerValid || Time.time < _nextFire) return;
             // The cooldown is set before firing, so at most one shot per fireInterval, 1.2 seconds
@@ -170,7 +170,7 @@ namespace SYMETIA
             var shotSfx = Resources.Load<AudioClip>("SYMETIA/SFX/shot_energy_enemy");
             if (shotSfx) _audio.PlayOneShot(shotSfx, 0.6f);
             // Aims at a point 1.2 units above the player's pivot, roughly chest height.
-            Cp67Projectile.Spawn(muzzleOffsetWorld, (_player.position + Vector3.up * 1.2f - muzzleOffsetWorld).normalized,
+            Cp67Projectile.Spawn(muzzlePos, (_player.position + Vector3.up * 1.2f - muzzlePos).normalized,
                 damagePerShot, this.gameObject);
         }
     }

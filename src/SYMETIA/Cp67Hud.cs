@@ -106,9 +106,9 @@ namespace SYMETIA
             var w = Cp67Weapons.Instance;
             var inv = Cp67Inventory.Instance;
 
-            bool gj = GameplayHudAllowed;
+            bool hudAllowed = GameplayHudAllowed;
 
-            if (gj && hp != null && hp.gameObject.activeInHierarchy)
+            if (hudAllowed && hp != null && hp.gameObject.activeInHierarchy)
             {
                 float barW = 220f, barH = 16f;
                 float x = 24f, y = Screen.height - 40f;
@@ -129,7 +129,7 @@ namespace SYMETIA
                 }
             }
 
-            if (gj && w != null && w.IsDrawn)
+            if (hudAllowed && w != null && w.IsDrawn)
             {
                 var ammoStyle = new GUIStyle(GUI.skin.label)
                 {

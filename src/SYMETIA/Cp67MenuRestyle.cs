@@ -161,11 +161,11 @@ namespace SYMETIA
                 // The subtitle and line are children of the title, so their offsets are measured
                 // from the title's top edge, not from the canvas.
                 subGo.transform.SetParent(titleGo.transform, false);
-                var rt2 = subGo.GetComponent<RectTransform>();
-                rt2.anchorMin = new Vector2(0.5f, 1f); rt2.anchorMax = new Vector2(0.5f, 1f);
-                rt2.pivot = new Vector2(0.5f, 1f);
-                rt2.anchoredPosition = new Vector2(0f, -100f);
-                rt2.sizeDelta = new Vector2(1200, 80);
+                var subRt = subGo.GetComponent<RectTransform>();
+                subRt.anchorMin = new Vector2(0.5f, 1f); subRt.anchorMax = new Vector2(0.5f, 1f);
+                subRt.pivot = new Vector2(0.5f, 1f);
+                subRt.anchoredPosition = new Vector2(0f, -100f);
+                subRt.sizeDelta = new Vector2(1200, 80);
                 var tmpSub = subGo.AddComponent<TextMeshProUGUI>();
                 tmpSub.text = Symetia.T("• CITY 67 • дело о кибер-убийце •", "• CITY 67 • the cyber-killer case •");
                 tmpSub.fontSize = 34;
@@ -175,11 +175,11 @@ namespace SYMETIA
                 // accent line under subtitle
                 var lineGo = new GameObject("SYMETIA_TitleLine", typeof(RectTransform));
                 lineGo.transform.SetParent(titleGo.transform, false);
-                var rt3 = lineGo.GetComponent<RectTransform>();
-                rt3.anchorMin = new Vector2(0.5f, 1f); rt3.anchorMax = new Vector2(0.5f, 1f);
-                rt3.pivot = new Vector2(0.5f, 1f);
-                rt3.anchoredPosition = new Vector2(0f, -152f);
-                rt3.sizeDelta = new Vector2(700, 3);
+                var lineRt = lineGo.GetComponent<RectTransform>();
+                lineRt.anchorMin = new Vector2(0.5f, 1f); lineRt.anchorMax = new Vector2(0.5f, 1f);
+                lineRt.pivot = new Vector2(0.5f, 1f);
+                lineRt.anchoredPosition = new Vector2(0f, -152f);
+                lineRt.sizeDelta = new Vector2(700, 3);
                 var lineImg = lineGo.AddComponent<Image>();
                 lineImg.color = Accent;
             }

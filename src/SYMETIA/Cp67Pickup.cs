@@ -58,11 +58,11 @@ namespace SYMETIA
             l.range = 3.5f;
             l.intensity = 1.3f;
 
-            var col2 = go.AddComponent<SphereCollider>();
-            col2.isTrigger = true;
+            var trigger = go.AddComponent<SphereCollider>();
+            trigger.isTrigger = true;
             // The trigger radius of 1.1 is much larger than the visual, so pickups are collected
             // on approach.
-            col2.radius = 1.1f;
+            trigger.radius = 1.1f;
 
             var p = go.AddComponent<Cp67Pickup>();
             p.kind = kind;

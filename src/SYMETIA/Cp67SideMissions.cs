@@ -274,24 +274,24 @@ namespace SYMETIA
         {
             var go = new GameObject("SYMETIA_Beacon");
             go.transform.position = pos;
-            var col = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
+            var column = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
             // The visible column has no collider; the trigger is added to the parent by callers.
-            Destroy(col.GetComponent<Collider>());
-            col.transform.SetParent(go.transform, false);
-            col.transform.localScale = new Vector3(0.6f, 9f, 0.6f);
+            Destroy(column.GetComponent<Collider>());
+            column.transform.SetParent(go.transform, false);
+            column.transform.localScale = new Vector3(0.6f, 9f, 0.6f);
             // A cylinder with y-scale 9 is 18 units tall, so raising it 9 puts its base at the
             // beacon point.
-            col.transform.localPosition = Vector3.up * 9f;
+            column.transform.localPosition = Vector3.up * 9f;
             var mat = Cp67Util.EmissiveMaterial(c);
-            var cc = mat.color; cc.a = 0.45f; mat.color = cc;
-            Cp67MakeTransparent(mat);
-            col.GetComponent<MeshRenderer>().sharedMaterial = mat;
+            var tint = mat.color; tint.a = 0.45f; mat.color = tint;
+            MakeTransparent(mat);
+            column.GetComponent<MeshRenderer>().sharedMaterial = mat;
             var light = go.AddComponent<Light>();
             light.type = LightType.Point; light.color = c; light.range = 8f; light.intensity = 2f;
             return go;
         }
 
-        static void Cp67MakeTransparent(Material m)
+        static void MakeTransparent(Material m)
         {
             // Switches a Standard-shader material to Fade-style alpha blending so the 0.45 alpha
             // shows.
@@ -314,8 +314,8 @@ namespace SYMETIA
             // resetting the timer.
             if (Time.time < _cooldown) return;
             bool isPlayer = other.GetComponentInParent<EvolveGames.PlayerController>() != null;
-            bool isBully = other.GetComponentInParent<Cp67CarController>() != null;
-            if (!isPlayer && !isBully) return;
+            bool isInCar = other.GetComponentInParent<Cp67CarController>() != null;
+            if (!isPlayer && !isInCar) return;
             _cooldown = Time.time + 5f;
             missions.StartRace();
         }

@@ -80,17 +80,17 @@ namespace SYMETIA
                     // Signs go at both ends of the stop pair, offset 4.2 to one side and 2 outward
                     // from their midpoint.
                     Vector3 center = (stop.transform.position + stop.pos) * 0.5f;
-                    var cornerDirs = new[] { stop.transform.position, stop.pos };
-                    foreach (var cd in cornerDirs)
+                    var stopEnds = new[] { stop.transform.position, stop.pos };
+                    foreach (var end in stopEnds)
                     {
-                        Vector3 dir = (cd - center);
+                        Vector3 dir = (end - center);
                         dir.y = 0f;
                         // Coincident ends give no direction, so no sign is placed.
                         if (dir.sqrMagnitude < 0.01f) continue;
                         dir.Normalize();
                         Vector3 side = Vector3.Cross(Vector3.up, dir).normalized;
-                        Vector3 onRoad = cd + side * (-4.2f) + dir * 2f;
-                        if (!Physics.Raycast(onRoad + Vector3.up * 8f, Vector3.down, out var hit, 40f, ~0, QueryTriggerInteraction.Ignore)) continue;
+                        Vector3 signSpot = end + side * (-4.2f) + dir * 2f;
+                        if (!Physics.Raycast(signSpot + Vector3.up * 8f, Vector3.down, out var hit, 40f, ~0, QueryTriggerInteraction.Ignore)) continue;
                         var go = Instantiate(signPrefabs[signs % signPrefabs.Count], hit.point,
                             Quaternion.LookRotation(dir, Vector3.up), transform);
                         go.name = "SYMETIA_RoadSign";

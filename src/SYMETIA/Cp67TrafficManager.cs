@@ -242,14 +242,14 @@ namespace SYMETIA
         // Не нашлось — случайная точка на пути.
         public bool TryFindSpawnDistance(PathCreator path, out float dist)
         {
-            Vector3 pl = FocusPoint;
+            Vector3 focus = FocusPoint;
             float len = path.path.length;
             // Each of up to six tries samples a random distance along the path. The result is
             // accepted only if the point is strictly between 45 m and 140 m from the focus.
-            for (int a = 0; a < 6; a++)
+            for (int attempt = 0; attempt < 6; attempt++)
             {
                 float d = Random.value * len;
-                float mag = (path.path.GetPointAtDistance(d, EndOfPathInstruction.Loop) - pl).magnitude;
+                float mag = (path.path.GetPointAtDistance(d, EndOfPathInstruction.Loop) - focus).magnitude;
                 if (mag > SpawnMin && mag < SpawnMax)
                 {
                     dist = d;
@@ -442,10 +442,10 @@ namespace SYMETIA
         private void OnCollisionEnter(Collision collision)
         {
             if (_crashed) return;
-            Rigidbody prb = collision.rigidbody;
+            Rigidbody otherRb = collision.rigidbody;
             // Only bodies moving faster than 5 units per second, and only the player car or a
             // flying vehicle, can knock a traffic car away.
-            if (prb == null || prb.velocity.magnitude <= 5f) return;
+            if (otherRb == null || otherRb.velocity.magnitude <= 5f) return;
             // Отбрасывают машину только авто игрока и летающий транспорт
             if (collision.collider.GetComponentInParent<Cp67CarController>() == null
                 && collision.collider.GetComponentInParent<Cp67FlyingVehicle>() == null)
@@ -455,7 +455,7 @@ namespace SYMETIA
             _rb.isKinematic = false;
             // The impulse follows the rammer's velocity. For example, a rammer at 20 gives 2600
             // along its heading plus 900 upward, applied to the 1100 kg body.
-            _rb.AddForce(prb.velocity * 130f + Vector3.up * 900f, ForceMode.Impulse);
+            _rb.AddForce(otherRb.velocity * 130f + Vector3.up * 900f, ForceMode.Impulse);
             var clip = Resources.Load<AudioClip>("SYMETIA/SFX/car_crash_2");
             if (clip != null) AudioSource.PlayClipAtPoint(clip, transform.position, 0.8f);
         }
