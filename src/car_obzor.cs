@@ -37,14 +37,14 @@ public class car_obzor : MonoBehaviour
         string otherTag = other.gameObject.tag;
         // Only followers with npc set also stop for car_trigger.
         bool stopTag = follow.npc
-            ? (otherTag == "car_stop" || (otherTag == "Player") || otherTag == "car_trigger" || otherTag == "car_trigger_player")
-            : (otherTag == "car_stop" || (otherTag == "Player") || otherTag == "car_trigger_player");
+            ? (otherTag == "car_stop" || otherTag == "Player" || otherTag == "car_trigger" || otherTag == "car_trigger_player")
+            : (otherTag == "car_stop" || otherTag == "Player" || otherTag == "car_trigger_player");
         if (stopTag)
             follow.AssertStop();
         // Only followers with npc unset honk.
         if (!follow.npc)
         {
-            if ((otherTag == "Player") || otherTag == "car_trigger_player")
+            if (otherTag == "Player" || otherTag == "car_trigger_player")
             {
                 if (horn != null) { horn.enabled = true; hornUntil = Time.time + 0.6f; }
             }

@@ -17,14 +17,14 @@ public class cars_hit : MonoBehaviour {
         if (other.gameObject.tag == "car_trigger_player")
         {
             // hit governs cars with npc unset, and hit2 governs cars with npc set.
-            if ((hit_detector.hit == true&&npc == false))
+            if (hit_detector.hit == true&&npc == false)
             {
                 // Clearing isKinematic lets physics move the body. PathFollower is disabled so it
                 // stops setting the position.
                 gameObject.GetComponentInParent<Rigidbody>().isKinematic = false;
                 gameObject.GetComponentInParent<PathCreation.Examples.PathFollower>().enabled = false;
             }
-            if ((hit_detector.hit2 == true && npc == true))
+            if (hit_detector.hit2 == true && npc == true)
             {
                 gameObject.GetComponentInParent<Rigidbody>().isKinematic = false;
                 var follower = gameObject.GetComponentInParent<PathCreation.Examples.PathFollower>();

@@ -105,7 +105,6 @@ public class dialog_system : MonoBehaviour
                     if (dron == true)
                     {
                         mission_complete check_mission = FindObjectOfType<mission_complete>();
-                        dron_text_script dron_text = FindObjectOfType<dron_text_script>();
                         check_mission.drons++;
                         check_mission.drons_text = true;
                         PlayerPrefs.SetInt("Drons", check_mission.drons);
@@ -133,7 +132,6 @@ public class dialog_system : MonoBehaviour
                     if (dron == true)
                     {
                         mission_complete check_mission = FindObjectOfType<mission_complete>();
-                        dron_text_script dron_text = FindObjectOfType<dron_text_script>();
                         check_mission.drons++;
                         check_mission.drons_text = true;
                         PlayerPrefs.SetInt("Drons", check_mission.drons);

@@ -97,7 +97,6 @@ public class dialog_system_car : MonoBehaviour
                 if(numberDialog >= message.Length){
                     if(dron == true){
                         mission_complete check_mission = FindObjectOfType<mission_complete>();
-                        FindObjectOfType<dron_text_script>();
                         // Raises the shared drone count by one and starts the five-second drone
                         // notice in mission_complete.
                         check_mission.drons = check_mission.drons + 1;
@@ -119,7 +118,6 @@ public class dialog_system_car : MonoBehaviour
                 if(numberDialog >= messageeng.Length){
                     if(dron == true){
                         mission_complete check_mission = FindObjectOfType<mission_complete>();
-                        FindObjectOfType<dron_text_script>();
                         check_mission.drons = check_mission.drons + 1;
                         check_mission.drons_text = true;
                         dron = false;

@@ -123,8 +123,7 @@ public class reload_scene : MonoBehaviour
             {
                 // Raising restart holds NPC dialogues at line 0 until the timer clears it.
                 dialog_restart.restart = true;
-                Vector3 pos = teleport_mission.transform.position;
-                player.transform.position = pos;
+                player.transform.position = teleport_mission.transform.position;
                 text_active = true;
             }
             if (mission_number == 11)

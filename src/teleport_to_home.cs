@@ -49,7 +49,7 @@ public class teleport_to_home : MonoBehaviour
 
         // After one second the flag drops and the next step zeroes sec, so the reset runs once per
         // teleport.
-        if ((sec > 1))
+        if (sec > 1)
         {
             text_active = false;
             car1_obj.transform.position = car1;
@@ -86,8 +86,7 @@ public class teleport_to_home : MonoBehaviour
         if (other.gameObject.tag == "Player")
         {
             
-            Vector3 pos = teleport_mission.transform.position;
-            player.transform.position = pos;
+            player.transform.position = teleport_mission.transform.position;
             text_active = true;
             
         }

@@ -34,8 +34,6 @@ public class trigger_mission_complete : MonoBehaviour
         if (other.gameObject.tag == "Player")
         {
             mission_complete mis = FindObjectOfType<mission_complete>();
-            dialog_system dialog = FindObjectOfType<dialog_system>();
-            teleport_to_home tele = FindObjectOfType<teleport_to_home>();
 
                 // Zero means leave unchanged, so a checkpoint can set any subset of counters but
                 // never reset one to 0.
@@ -91,7 +89,6 @@ public class trigger_mission_complete : MonoBehaviour
         if (other.gameObject.tag == "Player")
         {
             dialog_system dialog = GetComponent<dialog_system>();
-            mission_complete mis = FindObjectOfType<mission_complete>();
             // The end scene loads once the dialog on this object has shown all its lines; a
             // dialog_system is required here when finish is 1 or 2.
             if (finish == 1 && dialog.numberDialog >= dialog.message.Length)

@@ -56,7 +56,7 @@ namespace SYMETIA
             // Both headlights start disabled; Enter applies _lightsOn, so they show only while
             // someone is driving.
             _headlights = new Light[2];
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < _headlights.Length; i++)
             {
                 var go = new GameObject("Headlight" + i);
                 go.transform.SetParent(transform, false);
