@@ -118,7 +118,7 @@ public class MSVehicleControllerFree : MonoBehaviour
     }
 
     /// <summary>
-    /// Подбирает характеристики по имени первого дочернего узла с «body» или «lada» в имени
+    /// Подбирает характеристики по имени первого узла иерархии (включая корень) с «body» или «lada» в имени
     /// (LADA, Coupe, SUV, PickUp, Van); иначе — небольшой разброс по хэшу имени объекта.
     /// </summary>
     private void ApplyBodyCharacter()
@@ -269,8 +269,8 @@ public class MSVehicleControllerFree : MonoBehaviour
         // Steering narrows linearly with speed. At topSpeedKmh only 42% remains, e.g. 32 degrees
         // becomes about 13.4.
         float steerAngle = maxSteerAngle * Mathf.Lerp(1f, 0.42f, speedRatio) * _steer;
-        // Reverse drive starts only once forward speed is under 1 m/s. Above that, negative
-        // throttle sets the braking flag instead.
+        // Reverse drive starts only once forward speed is under 1 m/s. Above 0.5 m/s, negative
+        // throttle also sets the braking flag.
         bool reversing = _throttle < -0.05f && Vector3.Dot(_rb.velocity, transform.forward) < 1f;
 
         // Крутящий момент убывает квадратично с ростом скорости; задний ход — 65% момента

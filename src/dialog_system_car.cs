@@ -68,8 +68,8 @@ public class dialog_system_car : MonoBehaviour
         if(other.gameObject.tag == "Player" || other.gameObject.tag == "car_player"){
             text.SetActive(true);
         }
-        // Driving in with the car unblocks distance-based targeting and blocks car targeting on
-        // every listed target; it needs camera_start to carry target_mission.
+        // Driving in with the car clears each listed target's P block and sets block_car, which
+        // keeps the distance displays off; it needs camera_start to carry target_mission.
         if(other.gameObject.tag == "car_player" && target_deactive == true){
             foreach (GameObject g in targets)
             {

@@ -361,7 +361,7 @@ public class npc_dialogs : MonoBehaviour
 
     /// <summary>
     /// Entering picks a fresh dialogue, so each visit may show a different conversation;
-    /// numberDialog is reset only on exit.
+    /// numberDialog is reset on exit or while the restart flag is up.
     /// </summary>
     private void OnTriggerEnter(Collider other)
     {

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Destination selector: Return in this zone moves the target marker here and turns on the distance
-/// display of every camera.
+/// Destination selector: Return in this zone moves the target marker to vector_position and turns on
+/// the distance display of every camera.
 /// </summary>
 public class target_menu : MonoBehaviour
 {

@@ -5,7 +5,7 @@ using EvolveGames;
 namespace SYMETIA
 {
     /// <summary>HUD: здоровье, патроны, подсказки, уведомления, субтитры.
-    /// Когда управление игроком отключено, здоровье/патроны скрыты — остаются только субтитры.</summary>
+    /// Когда управление игроком отключено, здоровье/патроны скрыты — остаются подсказки, уведомления и субтитры.</summary>
     public class Cp67Hud : MonoBehaviour
     {
         public static Cp67Hud Instance { get; private set; }

@@ -18,7 +18,7 @@ namespace SYMETIA
             public bool npc;
             public float speedKoef = 1.5f;
             /// <summary>
-            /// Not read by the code shown here.
+            /// Weight of this path when Cp67TrafficManager picks one; values below 1 count as 1.
             /// </summary>
             public int oldCount = 1;
         }
